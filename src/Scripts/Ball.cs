@@ -858,7 +858,7 @@ public class Ball : MonoBehaviour
 		if(m_ActionPhase == 0)
 		{
 			m_ActionPhase	= 2;
-			GameObject.Instantiate(Resources.Load("Prefabs/Game_Logic/Effects/FX_ImpactBallOneShot", typeof(GameObject))).transform.position = transform.position;
+			((GameObject)GameObject.Instantiate(Resources.Load("Prefabs/Game_Logic/Effects/FX_ImpactBallOneShot", typeof(GameObject)))).transform.position = transform.position;
 
 			transform.Find("FX_ImpactBall").gameObject.active	= true;
 			transform.Find("Ball_Envelope").GetComponent<CapsuleCollider>().radius = 0.1f;

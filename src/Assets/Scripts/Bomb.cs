@@ -28,7 +28,7 @@ public class Bomb : MonoBehaviour {
 			Destroy(gameObject);
 		} else if(m_PredisolveTimeStamp != 0.0f){
 			if(Time.time - m_PredisolveTimeStamp > 500 * 0.001f) {
-				Dissolve(BuzzManager.Weapon.PIXAR_BALL);
+				Dissolve(BuzzManager.Weapon.ALRIZO_BALL);
 			}
 		}
 	}
@@ -39,7 +39,7 @@ public class Bomb : MonoBehaviour {
 		}
 		if(m_PredisolveTimeStamp != 0.0f) {
 			if(Time.time - m_PredisolveTimeStamp > 150 * 0.001f){
-				Dissolve(BuzzManager.Weapon.PIXAR_BALL);
+				Dissolve(BuzzManager.Weapon.ALRIZO_BALL);
 				m_PredisolveTimeStamp=0;
 			}
 		} else {

@@ -23,6 +23,14 @@ public class InfoManager : MonoBehaviour
         TYPE_PufferBall = 8,
     };
 
+    public enum LevelEpisode
+    {
+        EPISODE_ZURG = 0,
+        EPISODE_WESTERN = 1,
+        EPISODE_FAIRYTALE = 2,
+        EPISODE_PREHISTORIC = 3,
+    };
+
     public bool FISH_HEROES = true;
 
     private int m_PreviousLevelIndex = -1;
@@ -735,7 +743,7 @@ public class InfoManager : MonoBehaviour
                 }
                 else if (_value == 1 && prevValue == 0)
                 {
-                    SfxManager.GetInstance().PlayTheme();
+                    SfxManager.GetInstance().PlayTheme(-1);
                 }
                 break;
             case OptionsMenu.SOUNDS:

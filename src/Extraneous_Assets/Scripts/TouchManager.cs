@@ -51,7 +51,9 @@ public class TouchManager : MonoBehaviour
 		INGAME_ENDING,
 		ACHIEVMENTS,
 		SHOP,
-		POPUP
+		POPUP,
+		INIT,
+		DISABLED
 	}
 	
 	public void SetEpisodeTitleHandler( EpisodeTitle which )

@@ -567,7 +567,7 @@ public class ActionGUIManager : MonoBehaviour {
   {
     if(m_IsAnimgTutorialEnabled && m_AimingTutorial != null && ! SlingManager.GetInstance().HasSlingShot())
     {
-      GUI_Effects.ActiveTransform(m_AimingTutorial.transform);
+      GUI_Effects.ActiveTransform(m_AimingTutorial.transform, true);
       SlingManager.GetInstance().SetSlingRotationtoZero();
     }
   }

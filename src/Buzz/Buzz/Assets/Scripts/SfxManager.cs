@@ -326,7 +326,16 @@ public class SfxManager : MonoBehaviour {
         TS_Buzz_Unfortunate_1a_es,
         TS_Buzz_Mission_1a_es,
         TS_Buzz_BullsEye_1a_es,
-        Count
+        Footsteps_Sandal_loop,
+        Footsteps_Combat_loop,
+        Count,
+        TS_Buzz_Start = TS_AlienComment_1a_en,
+        Voice_DE_Offset = TS_AlienComment_1a_de,
+        Voice_EN_Offset = TS_AlienComment_1a_en,
+        Voice_ES_Offset = TS_AlienComment_1a_es,
+        Voice_FR_Offset = TS_AlienComment_1a_fr,
+        Voice_NL_Offset = TS_AlienComment_1a_nl,
+        Voice_RU_Offset = TS_AlienComment_1a_ru,
     };
 
     public const float SOUND_DEFAULT_VOLUME = 0.8f;
@@ -381,8 +390,12 @@ public class SfxManager : MonoBehaviour {
     int m_PlayThemeWhenWakeUp = int.MinValue;
 
     private void FillPaths() {
-		for ( Sounds s = Sounds.TS_BirdImpact_1a; s < Sounds.Count; ++s)	{
-        	m_Paths [ s ] = "Sfx/" + s.ToString ();
+		// by declared name: ToString() of a value that has an alias may give the alias
+		foreach ( System.Reflection.FieldInfo f in typeof ( Sounds ).GetFields ( System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.Static ) ) {
+			Sounds s = (Sounds) f.GetValue ( null );
+			if ( s >= Sounds.TS_BirdImpact_1a && s < Sounds.Count && ! m_Paths.ContainsKey ( s ) ) {
+	        	m_Paths [ s ] = "Sfx/" + f.Name;
+			}
 		}
 	}
 

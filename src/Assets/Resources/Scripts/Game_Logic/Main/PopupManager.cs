@@ -607,11 +607,11 @@ public class PopupManager : MonoBehaviour
         switch ( type )
         {
             case PopupWindow.ANDROID_BACKBUTTON_BACKTOMENU:
-                TouchManager.GetInstance().GoBackToAppFromGeneralPopup(m_SavedTouchEnviroment);
+                TouchManager.GetInstance().GoBackToAppFromGeneralPopup(m_SavedTouchEnviroment, false);
             break;
             
             case PopupWindow.ANDROID_BACKBUTTON_EXITAPP:
-                TouchManager.GetInstance().GoBackToAppFromGeneralPopup(m_SavedTouchEnviroment);
+                TouchManager.GetInstance().GoBackToAppFromGeneralPopup(m_SavedTouchEnviroment, false);
             break;
         }
 
@@ -654,7 +654,7 @@ public class PopupManager : MonoBehaviour
 
     private GameObject InitOptions()
     {
-        LevelSelectionManager.GetInstance().HideMenu();
+        LevelSelectionManager.GetInstance().HideMenu(true);
         SfxManager.GetInstance().Init();
         GameObject popup = (GameObject) Instantiate( (GameObject) Resources.Load("Prefabs/Game_Logic/GUI/_POPUP/gui_popup_options", typeof(GameObject)));
         popup.name = "gui_popup_options";
