@@ -7,6 +7,8 @@ public class TextTests
 	public void WordFromTextKeyWrapsIntoWidthAndSubtitlesEmptyAfterSkips()
 	{
 		Play.Reset();
+		Host.LoadScene("LevelSelection");
+		Host.Frame();
 		TextsFile.GetInstance().Init();
 		string text = TextsFile.GetText(StringConst.STR_KEY.HINT_RANDOM_1);
 		Assert.Contains(" ", text);
@@ -32,5 +34,6 @@ public class TextTests
 		TextManager.GetInstance().ReadyForSkip();
 		Host.Frame();
 		Assert.False(TextManager.GetInstance().IsThereSubtitle());
+		Play.NoExceptions();
 	}
 }

@@ -113,6 +113,7 @@ public class LevelSelectionManager : MonoBehaviour
         if (!HasInstance())
         {
             Destroy(gameObject);
+            enabled = false;
         }
         GetInstance();
 
