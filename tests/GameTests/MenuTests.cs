@@ -41,4 +41,39 @@ public class MenuTests
 		Assert.True(GameObject.FindGameObjectWithTag("GUI_Camera").camera.enabled);
 		Play.NoExceptions();
 	}
+
+	[Fact]
+	public void SwipesMoveBetweenEpisodePagesAndTheComingSoonPageShowsItsPopup()
+	{
+		Play.Reset();
+		Boot(3);
+		Host.Tap("intro_logo_button");
+		Transform title = GameObject.Find("gui_bar_episodename(Clone)").transform;
+		Assert.Equal("SPACE RESCUE", title.GetChild(0).name);
+		Assert.Equal("3/180", Text(GameObject.Find("gui_bar_stars").transform.Find("count")));
+		Assert.Equal("3/45", Text(GameObject.Find("GUI_EpisodesSelect").transform.Find("gui_menucastle_1/StarBar/count")));
+
+		Swipe(800f, 200f);
+		Assert.Equal(1, InfoManager.GetInstance().m_CurrentEpisode);
+		Assert.Equal("WILD WEST", title.GetChild(0).name);
+		Transform slider = GameObject.Find("gui_episodes_slider").transform;
+		Assert.Equal(slider.GetChild(2), GameObject.Find("gui_navigatorpointselected(Clone)").transform.parent);
+
+		Swipe(800f, 200f);
+		Swipe(800f, 200f);
+		Swipe(800f, 200f);
+		Assert.Equal(4, InfoManager.GetInstance().m_CurrentEpisode);
+		Assert.Equal(slider.GetChild(5), GameObject.Find("gui_navigatorpointselected(Clone)").transform.parent);
+		Assert.True(Host.Tap("#Lock"));
+		Assert.Equal(PopupManager.PopupWindow.UNLOCK_EP_COMING_SOON, PopupManager.GetInstance().m_CurrentWindow);
+		Assert.False(InfoManager.GetInstance().IsEpisodeUnlocked(4));
+		Assert.Equal(LevelSelectionManager.MenuState.MS_EPISODE_SELECT, State);
+
+		Host.Tap("exit");	// the touch that ended on the coming-soon page is skipped by the popup
+		Host.Tap("exit");
+		Swipe(200f, 800f);
+		Assert.Equal(3, InfoManager.GetInstance().m_CurrentEpisode);
+		Assert.Equal("MAD LAB", title.GetChild(0).name);
+		Play.NoExceptions();
+	}
 }

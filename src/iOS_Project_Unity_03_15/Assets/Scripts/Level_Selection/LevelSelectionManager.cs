@@ -713,7 +713,7 @@ public class LevelSelectionManager : MonoBehaviour
         l_EpisodeNamePos += new Vector3(0f, -m_EpisodeName.renderer.bounds.extents.y * (l_Off - 0.15f), -1.1f);
         m_EpisodeName.transform.position = l_EpisodeNamePos;
 
-        if (m_CurrentEpisode >= 5)
+        if (m_CurrentEpisode > 5)
         {
             m_CurrentEpisode = 1;
         }
