@@ -76,4 +76,44 @@ public class MenuTests
 		Assert.Equal("MAD LAB", title.GetChild(0).name);
 		Play.NoExceptions();
 	}
+
+	[Fact]
+	public void AnEpisodeOpensItsCastlesAnUnlockedOneLoadsItsLevelALockedOneOnlySounds()
+	{
+		Play.Reset();
+		Boot(3);
+		Host.Tap("intro_logo_button");
+		Assert.True(Host.Tap("gui_episode_unlocked"));
+		Host.Frames(30);
+		Assert.Equal(LevelSelectionManager.MenuState.MS_LEVEL_SELECT, State);
+		Transform castles = GameObject.Find("levels").transform;
+		Assert.Equal(15, castles.childCount);
+		Assert.False(castles.GetChild(0).Find("gui_stage_locked").gameObject.active);
+		Assert.True(castles.GetChild(0).Find("gui_stagestarC").gameObject.active);
+		Assert.Equal("1", Text(castles.GetChild(0).Find("no")));
+		Assert.True(castles.GetChild(1).Find("gui_stage_locked").gameObject.active);
+
+		Assert.True(Host.Tap("gui_stage_locked"));
+		Assert.Contains(Object.FindObjectsOfType<AudioSource>(), s => s.clip.name == "TS_LevelUnlocked_1a");
+		Assert.False(LoadingScreenManager.HasInstance());
+		Assert.Equal(LevelSelectionManager.MenuState.MS_LEVEL_SELECT, State);
+
+		Assert.True(Host.Tap("_gui_episodes_back"));
+		Assert.Equal(LevelSelectionManager.MenuState.MS_EPISODE_SELECT, State);
+		Host.Frames(30);
+		Swipe(200f, 800f);
+		Assert.True(Host.Tap("gui_menu_logo"));
+		Assert.True(InfoManager.GetInstance().IsUnlocked(14));
+		Swipe(800f, 200f);
+		Host.Tap("gui_episode_unlocked");
+		Host.Frames(30);
+		Assert.False(castles.GetChild(14).Find("gui_stage_locked").gameObject.active);
+
+		Assert.True(Host.Tap("gui_menucastle_1"));
+		Assert.Equal(TouchManager.Environment.LOADING, TouchManager.GetInstance().m_Environment);
+		Assert.True(LoadingScreenManager.HasInstance());
+		Host.Frames(34);
+		Assert.Equal("level_connectedbuildings", Application.loadedLevelName);
+		Play.NoExceptions();
+	}
 }
