@@ -1,0 +1,62 @@
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+// The menu's popups (M4 options, M5 credits and privacy, M6 achievements, M7 back key). A popup opened from the menu
+// skips the end of the first touch after it (TouchManager.SkipTouchEndToShowPopup), so its first button is tapped twice.
+public class PopupTests
+{
+	// A save (level 1 won with 3 stars and 12000 points, music and sound on, English) and more; the menu past its intro.
+	static void Menu(params string[] more)
+	{
+		File.WriteAllLines(Host.PrefsPath, new[] { "rms_version=650", "episode=1", "exp=4", "opts=3", "level_connectedbuildings=" + (1 | 3 << 1 | 12000 << 4) }.Concat(more));
+		Host.LoadScene("LevelSelection");
+		Host.Frames(3);
+		Host.Tap("intro_logo_button");
+		Host.Frames(2);
+	}
+
+	static PopupManager.PopupWindow Window { get { return PopupManager.GetInstance().m_CurrentWindow; } }
+
+	// The text of a word of TextManager: the last character of each glyph's name.
+	static string Text(Transform word) { return string.Concat(word.Cast<Transform>().Select(g => g.name[g.name.Length - 1])); }
+
+	[Fact]
+	public void OptionsToggleMusicAndSoundCycleTheLanguagesConfirmSavesAndResetAsksThenWipesTheProgress()
+	{
+		Play.Reset();
+		Menu();
+		Assert.True(Host.Tap("menuOptions"));
+		Assert.Equal(PopupManager.PopupWindow.MENU_OPTIONS, Window);
+		Host.Tap("musicOnOff");
+		Assert.True(Host.Tap("musicOnOff"));
+		Assert.False(SfxManager.GetInstance().IsPlaying(SfxManager.Sounds.TS_Menu_YouGotAFriend_1a));
+		Assert.True(GameObject.Find("musicOnOff").transform.Find("gui_button_unchecked").gameObject.active);
+		Host.Tap("musicOnOff");
+		Assert.True(SfxManager.GetInstance().IsPlaying(SfxManager.Sounds.TS_Menu_YouGotAFriend_1a));
+		Host.Tap("sfxOnOff");
+		Assert.False(SfxManager.GetInstance().Play(SfxManager.Sounds.TS_Button1_1a));
+		for (int i = 1; i <= 9; i++)
+		{
+			Host.Tap("language");
+			Assert.Equal((TextsFile.lang)(i % 9), TextsFile.GetCurrentLang());
+		}
+		Assert.Equal("OPTIONS", GameObject.Find("gui_popup_options").transform.Find("gui_bar_episodename").GetChild(0).name);
+		Assert.Contains("opts=3", File.ReadAllLines(Host.PrefsPath));
+		Host.Tap("confirm");
+		Assert.Equal(PopupManager.PopupWindow.NO_WINDOW, Window);
+		Assert.Contains("opts=1", File.ReadAllLines(Host.PrefsPath));
+
+		Host.Tap("menuOptions");
+		Host.Tap("resetProfile");
+		Assert.True(Host.Tap("resetProfile"));
+		Assert.Equal(PopupManager.PopupWindow.RESET_PROFILE_CONFIRM, Window);
+		Assert.Equal(3, InfoManager.GetInstance().GetTopStarScore(0));
+		Assert.True(Host.Tap("confirm"));
+		Assert.Equal(0, InfoManager.GetInstance().GetTopStarScore(0));
+		Assert.Equal(0, InfoManager.GetInstance().GetHighScore("level_connectedbuildings"));
+		Assert.Equal(PopupManager.PopupWindow.NO_WINDOW, Window);
+		Play.NoExceptions();
+	}
+}
