@@ -59,4 +59,42 @@ public class PopupTests
 		Assert.Equal(PopupManager.PopupWindow.NO_WINDOW, Window);
 		Play.NoExceptions();
 	}
+
+	[Fact]
+	public void CreditsShowTheDeviceVersionAndTheirLinksOpenTheAddressesShown()
+	{
+		Play.Reset();
+		Host.SetDevice("com.cytera.buzz", "2.7.1", 27);
+		Menu();
+		Host.Tap("menuOptions");
+		Host.Tap("unlockAll");
+		Assert.True(Host.Tap("unlockAll"));
+		Assert.Equal(PopupManager.PopupWindow.CREDITS_AND_PRIVACY, Window);
+		Assert.Contains(GameObject.Find("CreditsAndPrivacy(Clone)").transform.Cast<Transform>(), t => t.name.StartsWith("VERSION 2.7.1||"));
+
+		foreach (string link in new[] { "term", "privacy", "CustomerSupport", "CyteraVisitUs" })
+		{
+			Assert.True(Host.Tap(link));
+			Transform shown = GameObject.Find(link).transform;
+			Assert.EndsWith(Host.OpenedUrls.Last().ToUpper(), link.Length < 8 ? shown.GetChild(0).name : Text(shown));
+		}
+		Assert.Equal(new[] { "http://usage-terms.example/English", "https://policies.example/English", "HTTPS://CUSTOMER-SUPPORT.EXAMPLE/", "HTTPS://VISIT-US.EXAMPLE" }, Host.OpenedUrls);
+		Assert.True(Host.Tap("confirm"));
+		Assert.Equal(PopupManager.PopupWindow.MENU_OPTIONS, Window);
+		Play.NoExceptions();
+	}
+
+	[Fact]
+	public void ComingSoonConfirmOpensTheVisitUsPage()
+	{
+		Play.Reset();
+		Menu();
+		for (int i = 0; i < 4; i++) { Host.Drag(new Vector2(800f, 320f), new Vector2(200f, 320f)); Host.Frames(30); }
+		Assert.True(Host.Tap("#Lock"));
+		Assert.Equal(PopupManager.PopupWindow.UNLOCK_EP_COMING_SOON, Window);
+		Host.Tap("confirm");
+		Assert.True(Host.Tap("confirm"));
+		Assert.Equal(new[] { "HTTPS://VISIT-US.EXAMPLE" }, Host.OpenedUrls);
+		Play.NoExceptions();
+	}
 }

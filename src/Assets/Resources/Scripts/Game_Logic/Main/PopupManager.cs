@@ -578,10 +578,31 @@ public class PopupManager : MonoBehaviour
                 playConfirmSound();
             }
 
+            if ( m_GoToWebPage != Main.WEB.NONE )
+            {
+                Application.OpenURL(GetWebAddress(m_GoToWebPage));
+                m_GoToWebPage = Main.WEB.NONE;
+            }
             return true;
         }
 
         return false;
+    }
+
+    // The address of a web page: the credits page shows it, a tap on its link opens it
+    private string GetWebAddress(Main.WEB page)
+    {
+        int lang = InfoManager.GetInstance().GetOptionValue(InfoManager.OptionsMenu.LANGUAGE);
+        switch ( page )
+        {
+            case Main.WEB.CYTERA_TERMS:
+                return "http://usage-terms.example/" + ((TextsFile.langFull)lang).ToString();
+            case Main.WEB.CYTERA_PRIVACY:
+                return "https://policies.example/" + ((TextsFile.langFull)lang).ToString();
+            case Main.WEB.CYTERA_CUSTOMER_SUPPORT:
+                return TextsFile.GetText(StringConst.STR_KEY.CUSTOMER_SUPPORT_LINK) + "/" + ((lang == 0) ? string.Empty : ((TextsFile.lang)lang).ToString());
+        }
+        return TextsFile.GetText(StringConst.STR_KEY.VISIT_US_LINK);
     }
 
     private void ShiftLanguage()
@@ -960,7 +981,7 @@ public class PopupManager : MonoBehaviour
         visPos.y += privacy.renderer.bounds.extents.y;
         privacy.transform.position = visPos;
 
-        GameObject privacyText = TextManager.GetInstance().GetWord(TextsFile.GetText(StringConst.STR_KEY.STR_POLICIES_SHORT) + (" https://policies.example/" + ((TextsFile.langFull)InfoManager.GetInstance().GetOptionValue(InfoManager.OptionsMenu.LANGUAGE)).ToString()).ToUpper(), TextManager.TextSkin.F_Blue, TextManager.Align.ALeft);
+        GameObject privacyText = TextManager.GetInstance().GetWord(TextsFile.GetText(StringConst.STR_KEY.STR_POLICIES_SHORT) + (" " + GetWebAddress(Main.WEB.CYTERA_PRIVACY)).ToUpper(), TextManager.TextSkin.F_Blue, TextManager.Align.ALeft);
         privacyText.transform.parent = privacy.transform;
         TextManager.GetInstance().Wrapper(privacyText, privacy.transform.renderer.bounds.extents.x * 0.85f, TextManager.Align.ACenter, 1.25f);
         if (privacyText.GetComponent<Boundary>().GetTextData().m_Rows == 1)
@@ -987,7 +1008,7 @@ public class PopupManager : MonoBehaviour
         visPos.y += term.renderer.bounds.extents.y;
         term.transform.position = visPos;
 
-        GameObject termText = TextManager.GetInstance().GetWord(TextsFile.GetText(StringConst.STR_KEY.STR_TERMS_SHORT) + (" http://usage-terms.example/" + ((TextsFile.langFull)InfoManager.GetInstance().GetOptionValue(InfoManager.OptionsMenu.LANGUAGE)).ToString()).ToUpper(), TextManager.TextSkin.F_Blue, TextManager.Align.ALeft);
+        GameObject termText = TextManager.GetInstance().GetWord(TextsFile.GetText(StringConst.STR_KEY.STR_TERMS_SHORT) + (" " + GetWebAddress(Main.WEB.CYTERA_TERMS)).ToUpper(), TextManager.TextSkin.F_Blue, TextManager.Align.ALeft);
         termText.transform.parent = term.transform;
         TextManager.GetInstance().Wrapper(termText, term.transform.renderer.bounds.extents.x * 0.85f, TextManager.Align.ACenter, 1.25f);
         if (termText.GetComponent<Boundary>().GetTextData().m_Rows == 1)
@@ -1036,12 +1057,7 @@ public class PopupManager : MonoBehaviour
         link.layer = LayerMask.NameToLayer("GUI");
         link.name = "CyteraVisitUs";
 
-        string langMenuTxt = ((TextsFile.lang)InfoManager.GetInstance().GetOptionValue(InfoManager.OptionsMenu.LANGUAGE)).ToString();
-        if (InfoManager.GetInstance().GetOptionValue(InfoManager.OptionsMenu.LANGUAGE) == 0)
-        {
-            langMenuTxt = string.Empty;
-        }
-        GameObject link2 = TextManager.GetInstance().GetWord(TextsFile.GetText(StringConst.STR_KEY.CUSTOMER_SUPPORT_LINK) + "/" + langMenuTxt, TextManager.TextSkin.F_Normal);
+        GameObject link2 = TextManager.GetInstance().GetWord(GetWebAddress(Main.WEB.CYTERA_CUSTOMER_SUPPORT), TextManager.TextSkin.F_Normal);
         link2.transform.parent = popup.transform;
         link2.transform.localScale = Vector3.one * textScale;
         link2.transform.position = credits.transform.GetChild(indexB).transform.position;
