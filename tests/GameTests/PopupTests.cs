@@ -97,4 +97,30 @@ public class PopupTests
 		Assert.Equal(new[] { "HTTPS://VISIT-US.EXAMPLE" }, Host.OpenedUrls);
 		Play.NoExceptions();
 	}
+
+	[Fact]
+	public void AchievementsShowEveryOneWithItsProgressScrollByADragAndClose()
+	{
+		Play.Reset();
+		Menu("ach2=2000", "ach18=100");	// glass breaker 20 of 50, balloon time done
+		Assert.True(Host.Tap("achievemts"));
+		Transform rows = GameObject.Find("AchMenu").transform.Find("_DimmScreen");
+		Achievments ach = InfoManager.GetInstance().GetAchievmentsManager();
+		for (Achievments.bigEvent e = Achievments.bigEvent.FIRST_EVENT; e < Achievments.bigEvent.LAST_EVENT; e++)
+			Assert.Equal(ach.GetTarget(e) > 0, rows.Find("AchOneRow_" + (int)e) != null);
+		Assert.Contains(rows.Find("AchOneRow_2").Cast<Transform>(), t => t.name == "20/50");
+		Assert.True(rows.Find("AchOneRow_18").Find("gui_checked").gameObject.active);
+		Assert.DoesNotContain(rows.Find("AchOneRow_18").Cast<Transform>(), t => t.name == "1/1");
+
+		float top = rows.position.y;
+		Host.Drag(new Vector2(480f, 150f), new Vector2(480f, 450f));
+		Host.Frames(30);
+		Assert.True(rows.position.y > top + 3f);
+
+		Assert.True(Host.Tap("close_ach"));
+		Assert.Null(GameObject.Find("AchMenu"));
+		Assert.Equal(TouchManager.Environment.LEVEL_SELECTION, TouchManager.GetInstance().m_Environment);
+		Assert.NotNull(GameObject.Find("achievemts"));
+		Play.NoExceptions();
+	}
 }
