@@ -123,4 +123,24 @@ public class PopupTests
 		Assert.NotNull(GameObject.Find("achievemts"));
 		Play.NoExceptions();
 	}
+
+	[Fact]
+	public void BackKeyInTheMenuAsksToLeaveTheGameAndYesQuitsAfterSaving()
+	{
+		Play.Reset();
+		Menu();
+		Host.Frames(10);
+		Host.KeyDown(KeyCode.Escape);
+		Host.Frame();
+		Assert.Equal(PopupManager.PopupWindow.ANDROID_BACKBUTTON_EXITAPP, Window);
+		Assert.False(Host.QuitRequested);
+		Host.Tap("confirm");
+		Assert.True(Host.Tap("confirm"));
+		Assert.True(Host.QuitRequested);
+
+		File.Delete(Host.PrefsPath);
+		Host.Quit();
+		Assert.Contains("level_connectedbuildings=" + (1 | 3 << 1 | 12000 << 4), File.ReadAllLines(Host.PrefsPath));
+		Play.NoExceptions();
+	}
 }
