@@ -3,8 +3,8 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-// The menu's popups (M4 options, M5 credits and privacy, M6 achievements, M7 back key). A popup opened from the menu
-// skips the end of the first touch after it (TouchManager.SkipTouchEndToShowPopup), so its first button is tapped twice.
+// The menu's popups (M4 options, M5 credits and privacy, M6 achievements, M7 back key). A popup opened while no popup is
+// up skips the end of the next touch (PopupManager.SetTouchEnviromentToPopup), so its first button is tapped twice.
 public class PopupTests
 {
 	// A save (level 1 won with 3 stars and 12000 points, music and sound on, English) and more; the menu past its intro.
