@@ -139,6 +139,7 @@ public class LoadingScreenManager : MonoBehaviour
 
 	private void PostLoading()
 	{
+		UndeadObjects.GetInstance().ReloadLightmaps();
 		if (this.m_LevelNumber == 0)
 		{
 			TouchManager.GetInstance().SetEnvironment(TouchManager.Environment.LEVEL_SELECTION);
@@ -156,7 +157,6 @@ public class LoadingScreenManager : MonoBehaviour
 			}
 		}
 		InfoManager.GetInstance().SetLevelInitTimeStamp();
-		UndeadObjects.GetInstance().ReloadLightmaps();
 	}
 
 	public void NewTimeScale()

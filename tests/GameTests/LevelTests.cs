@@ -1,0 +1,110 @@
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+// Level 1 (examples/Play/Scenes/level_connectedbuildings.scene): Buzz at (0,0,-6) facing a glass block that holds
+// one alien at the world centre.
+public class LevelTests
+{
+	// A level started as the menu starts it: the menu's managers up, then the loading screen loads the level.
+	static void StartLevel(int level)
+	{
+		Play.Reset();
+		InfoManager.GetInstance().Init();
+		TextsFile.GetInstance().Init(false);
+		TouchManager.GetInstance().Init(true);
+		TextManager.GetInstance().Init();
+		SfxManager.GetInstance().Init();
+		LoadingScreenManager.GetInstance().Init(new GameObject("_gui_camera").AddComponent<Camera>());
+		LoadingScreenManager.GetInstance().LoadLevel(level);
+		Host.Frames(150);
+	}
+
+	static Vector2 BuzzOnScreen() { return Host.ScreenPointOf(GameObject.FindGameObjectWithTag("Player")).Value; }
+
+	// A drag from Buzz pulled down to y, released; then the given frames.
+	static void Throw(float x, float y, int frames)
+	{
+		Vector2 from = BuzzOnScreen();
+		Host.Drag(from, new Vector2(from.x + x, y));
+		Host.Frames(frames);
+	}
+
+	static Ball FlyingBall() { return Object.FindObjectsOfType<Ball>().FirstOrDefault(b => b.m_BallState == Ball.BallState.STATE_SHOT); }
+
+	static bool Shown(string name) { return GameObject.Find(name) != null; }
+
+	[Fact]
+	public void LevelStartsItsManagersInOrderAndBecomesPlayable()
+	{
+		Play.Reset();
+		InfoManager.GetInstance().Init();
+		TextsFile.GetInstance().Init(false);
+		TouchManager.GetInstance().Init(true);
+		TextManager.GetInstance().Init();
+		SfxManager.GetInstance().Init();
+		LoadingScreenManager.GetInstance().Init(new GameObject("_gui_camera").AddComponent<Camera>());
+		LoadingScreenManager.GetInstance().LoadLevel(1);
+		float glassTop = 0f, alienTop = 0f;
+		bool titlePlayed = false;
+		for (int i = 0; i < 150; i++)
+		{
+			Host.Frame();
+			GameObject glass = GameObject.Find("glass"), alien = GameObject.Find("alien");
+			if (glass != null) glassTop = Mathf.Max(glassTop, glass.transform.position.y);
+			if (alien != null) alienTop = Mathf.Max(alienTop, alien.transform.position.y);
+			titlePlayed |= TouchManager.GetInstance().m_Environment == TouchManager.Environment.CUTSCENE;
+		}
+
+		Play.NoExceptions();
+		Assert.Equal(new Vector3(0f, 0f, -6f), BuzzManager.GetInstance().transform.position);
+		Assert.True(titlePlayed);
+		Assert.False(Shown("EpisodeTitle"));
+		Assert.Equal(1f, Time.timeScale);
+		Assert.True(glassTop > 1.5f);
+		Assert.Equal(0.5f, GameObject.Find("glass").transform.position.y, 3);
+		Assert.Equal(Block.BlockState.STATE_PLAY, GameObject.Find("glass").GetComponent<Block>().State);
+		Assert.True(alienTop > 4f);
+		Assert.Equal(1.2f, GameObject.Find("alien").transform.position.y, 3);
+		Assert.NotEqual(Alien.LifeState.STATE_SCENE_BEGIN_ANIM, GameObject.Find("alien").GetComponent<Alien>().GetState());
+		Assert.Equal(BlockManager.BlockManagerStates.STATE_PLAY, BlockManager.GetInstance().GetState());
+		Assert.Equal(TouchManager.Environment.INGAME, TouchManager.GetInstance().m_Environment);
+		Assert.Equal(5, GUI_BallCounter.GetInstance().GetActiveBallCount());
+		Assert.True(Shown("bg0") && Shown("bg4"));
+		Assert.True(Shown("GUI_Alien_Container_0") && !Shown("GUI_Alien_Container_1"));
+		Assert.True(Shown("SCORE") && Shown("00000"));
+	}
+
+	[Fact]
+	public void DragFromBuzzAimsAndReleaseThrowsTheBallAlongItsPathDraggingBackCancels()
+	{
+		StartLevel(1);
+		Vector2 from = BuzzOnScreen();
+		Host.Touch(from, TouchPhase.Began); Host.Frame();
+		for (int i = 1; i <= 10; i++) { Host.Touch(new Vector2(from.x, from.y - 32f * i), TouchPhase.Moved); Host.Frame(); }
+		Assert.True(SlingManager.GetInstance().HasSlingShot());
+		Assert.Equal(BuzzManager.State.HOLD, BuzzManager.GetInstance().m_State);
+		Assert.True(Shown("gui_aiming_radar(Clone)") && Shown("#Slingshot_Target"));
+
+		Host.Touch(new Vector2(from.x, from.y - 320f), TouchPhase.Ended);
+		Host.Frames(20);
+		Ball ball = FlyingBall();
+		Assert.NotNull(ball);
+		Assert.Equal(4, GUI_BallCounter.GetInstance().GetActiveBallCount());
+		float z = ball.transform.position.z;
+		Host.Frames(10);
+		Assert.True(ball.transform.position.z > z + 0.5f);
+		Assert.True(ball.transform.position.y > 0.1f);
+
+		Host.Frames(120);
+		Host.Touch(from, TouchPhase.Began); Host.Frame();
+		for (int i = 1; i <= 10; i++) { Host.Touch(new Vector2(from.x, from.y - 32f * i), TouchPhase.Moved); Host.Frame(); }
+		for (int i = 1; i <= 10; i++) { Host.Touch(new Vector2(from.x, from.y - 320f + 40f * i), TouchPhase.Moved); Host.Frame(); }
+		Assert.Equal(BuzzManager.State.IDLE_BACK, BuzzManager.GetInstance().m_State);
+		Host.Touch(new Vector2(from.x, from.y + 80f), TouchPhase.Ended);
+		Host.Frames(30);
+		Assert.Equal(4, GUI_BallCounter.GetInstance().GetActiveBallCount());
+		Play.NoExceptions();
+	}
+}
