@@ -8,9 +8,8 @@ using Xunit;
 public class LevelTests
 {
 	// A level started as the menu starts it: the menu's managers up, then the loading screen loads the level.
-	static void StartLevel(int level)
+	static void StartLevel(int level, int frames = 150)
 	{
-		Play.Reset();
 		InfoManager.GetInstance().Init();
 		TextsFile.GetInstance().Init(false);
 		TouchManager.GetInstance().Init(true);
@@ -18,7 +17,7 @@ public class LevelTests
 		SfxManager.GetInstance().Init();
 		LoadingScreenManager.GetInstance().Init(new GameObject("_gui_camera").AddComponent<Camera>());
 		LoadingScreenManager.GetInstance().LoadLevel(level);
-		Host.Frames(150);
+		Host.Frames(frames);
 	}
 
 	static Vector2 BuzzOnScreen() { return Host.ScreenPointOf(GameObject.FindGameObjectWithTag("Player")).Value; }
@@ -39,13 +38,7 @@ public class LevelTests
 	public void LevelStartsItsManagersInOrderAndBecomesPlayable()
 	{
 		Play.Reset();
-		InfoManager.GetInstance().Init();
-		TextsFile.GetInstance().Init(false);
-		TouchManager.GetInstance().Init(true);
-		TextManager.GetInstance().Init();
-		SfxManager.GetInstance().Init();
-		LoadingScreenManager.GetInstance().Init(new GameObject("_gui_camera").AddComponent<Camera>());
-		LoadingScreenManager.GetInstance().LoadLevel(1);
+		StartLevel(1, 0);
 		float glassTop = 0f, alienTop = 0f;
 		bool titlePlayed = false;
 		for (int i = 0; i < 150; i++)
@@ -79,6 +72,7 @@ public class LevelTests
 	[Fact]
 	public void DragFromBuzzAimsAndReleaseThrowsTheBallAlongItsPathDraggingBackCancels()
 	{
+		Play.Reset();
 		StartLevel(1);
 		Vector2 from = BuzzOnScreen();
 		Host.Touch(from, TouchPhase.Began); Host.Frame();
@@ -105,6 +99,84 @@ public class LevelTests
 		Host.Touch(new Vector2(from.x, from.y + 80f), TouchPhase.Ended);
 		Host.Frames(30);
 		Assert.Equal(4, GUI_BallCounter.GetInstance().GetActiveBallCount());
+		Play.NoExceptions();
+	}
+
+	// The thrown ball breaks the glass block in its way; the alien it held falls to the ground (the host's contact).
+	static void BreakTheTower()
+	{
+		Throw(0f, 60f, 0);
+		for (int i = 0; i < 120 && Shown("glass"); i++) Host.Frame();
+		Host.Collide(GameObject.Find("alien"), GameObject.Find("Ground"));
+		Host.Frame();
+	}
+
+	[Fact]
+	public void TheBallBreaksGlassInItsPathAndAnAlienOnTheGroundIsCounted()
+	{
+		Play.Reset();
+		StartLevel(1);
+		Throw(0f, 60f, 15);
+		Ball ball = FlyingBall();
+		for (int i = 0; i < 120 && Shown("glass"); i++) Host.Frame();
+		Assert.False(Shown("glass"));
+		Assert.True(Vector3.Distance(ball.transform.position, new Vector3(0f, 0.5f, 0f)) < 1.5f);
+		Host.Frames(10);
+		Assert.True(Shown("00025"));
+
+		Host.Collide(GameObject.Find("alien"), GameObject.Find("Ground"));
+		Host.Frames(10);
+		Assert.Equal(0, AlienManager.GetInstance().GetLeftLive());
+		Assert.True(Shown("500") && Shown("00525"));
+		Play.NoExceptions();
+	}
+
+	[Fact]
+	public void KillingTheLastAlienWinsShowsTheRewardAndSavesHiscoreStarsAndUnlocksLevel2()
+	{
+		Play.Reset();
+		StartLevel(1);
+		BreakTheTower();
+		for (int i = 0; i < 900 && !Shown("buttonNext_envelope"); i++) Host.Frame();
+
+		Assert.Equal(TouchManager.Environment.REWARD_SCREEN, TouchManager.GetInstance().m_Environment);
+		Assert.True(Shown("buttonMenu_envelope") && Shown("buttonPrev_envelope"));
+		Assert.True(Shown("Star_A") && Shown("Star_B") && !Shown("Star_C"));
+		Assert.True(Shown("LabelNewHiScore"));
+		Assert.Equal(2, ScoreManager.GetInstance().m_EarnedRewardStars);
+		// level 1: unlocked, 2 stars, hi-score 500 (alien) + 25 (glass) + 4 * 2500 (balls left); level 2 unlocked
+		string[] saved = File.ReadAllLines(Host.PrefsPath);
+		Assert.Contains("level_connectedbuildings=" + (1 | 2 << 1 | 10525 << 4), saved);
+		Assert.Contains("level_dominonorun=1", saved);
+
+		Assert.True(Host.Tap("buttonMenu_envelope"));
+		Assert.Equal(TouchManager.Environment.LOADING, TouchManager.GetInstance().m_Environment);
+		Assert.True(ScoreManager.GetInstance().IsRewardGoToNextScreen());
+		Play.NoExceptions();
+	}
+
+	[Fact]
+	public void NoBallsLeftWithTheAlienAliveFailsAndRetryLoadsTheLevelAgain()
+	{
+		Play.Reset();
+		StartLevel(1);
+		for (int i = 0; i < 5; i++) Throw(300f, 60f, 40);
+		Assert.Equal(0, GUI_BallCounter.GetInstance().GetActiveBallCount());
+		for (int i = 0; i < 900 && !Shown("buttonPrev_envelope"); i++) Host.Frame();
+
+		Assert.True(Shown("_FailScreen(Clone)"));
+		Assert.Equal(1, AlienManager.GetInstance().GetLeftLive());
+		Assert.True(Host.Tap("buttonPrev_envelope"));
+		Host.Frames(150);
+
+		Assert.Equal("level_connectedbuildings", Application.loadedLevelName);
+		Assert.True(InfoManager.GetInstance().m_IsThisLevelRestarted);
+		Assert.False(Shown("_FailScreen(Clone)"));
+		Assert.True(Shown("glass") && Shown("alien"));
+		Assert.Equal(5, GUI_BallCounter.GetInstance().GetActiveBallCount());
+		Assert.Equal(TouchManager.Environment.INGAME, TouchManager.GetInstance().m_Environment);
+		Throw(0f, 60f, 20);
+		Assert.NotNull(FlyingBall());
 		Play.NoExceptions();
 	}
 }
