@@ -7,19 +7,6 @@ using Xunit;
 // one alien at the world centre.
 public class LevelTests
 {
-	// A level started as the menu starts it: the menu's managers up, then the loading screen loads the level.
-	static void StartLevel(int level, int frames = 150)
-	{
-		InfoManager.GetInstance().Init();
-		TextsFile.GetInstance().Init(false);
-		TouchManager.GetInstance().Init(true);
-		TextManager.GetInstance().Init();
-		SfxManager.GetInstance().Init();
-		LoadingScreenManager.GetInstance().Init(new GameObject("_gui_camera").AddComponent<Camera>());
-		LoadingScreenManager.GetInstance().LoadLevel(level);
-		Host.Frames(frames);
-	}
-
 	static Vector2 BuzzOnScreen() { return Host.ScreenPointOf(GameObject.FindGameObjectWithTag("Player")).Value; }
 
 	// A drag from Buzz pulled down to y, released; then the given frames.
@@ -38,7 +25,7 @@ public class LevelTests
 	public void LevelStartsItsManagersInOrderAndBecomesPlayable()
 	{
 		Play.Reset();
-		StartLevel(1, 0);
+		Play.StartLevel(1, 0);
 		float glassTop = 0f, alienTop = 0f;
 		bool titlePlayed = false;
 		for (int i = 0; i < 150; i++)
@@ -73,7 +60,7 @@ public class LevelTests
 	public void DragFromBuzzAimsAndReleaseThrowsTheBallAlongItsPathDraggingBackCancels()
 	{
 		Play.Reset();
-		StartLevel(1);
+		Play.StartLevel(1);
 		Vector2 from = BuzzOnScreen();
 		Host.Touch(from, TouchPhase.Began); Host.Frame();
 		for (int i = 1; i <= 10; i++) { Host.Touch(new Vector2(from.x, from.y - 32f * i), TouchPhase.Moved); Host.Frame(); }
@@ -115,7 +102,7 @@ public class LevelTests
 	public void TheBallBreaksGlassInItsPathAndAnAlienOnTheGroundIsCounted()
 	{
 		Play.Reset();
-		StartLevel(1);
+		Play.StartLevel(1);
 		Throw(0f, 60f, 15);
 		Ball ball = FlyingBall();
 		for (int i = 0; i < 120 && Shown("glass"); i++) Host.Frame();
@@ -135,7 +122,7 @@ public class LevelTests
 	public void KillingTheLastAlienWinsShowsTheRewardAndSavesHiscoreStarsAndUnlocksLevel2()
 	{
 		Play.Reset();
-		StartLevel(1);
+		Play.StartLevel(1);
 		BreakTheTower();
 		for (int i = 0; i < 900 && !Shown("buttonNext_envelope"); i++) Host.Frame();
 
@@ -159,7 +146,7 @@ public class LevelTests
 	public void NoBallsLeftWithTheAlienAliveFailsAndRetryLoadsTheLevelAgain()
 	{
 		Play.Reset();
-		StartLevel(1);
+		Play.StartLevel(1);
 		for (int i = 0; i < 5; i++) Throw(300f, 60f, 40);
 		Assert.Equal(0, GUI_BallCounter.GetInstance().GetActiveBallCount());
 		for (int i = 0; i < 900 && !Shown("buttonPrev_envelope"); i++) Host.Frame();

@@ -27,6 +27,22 @@ static class Play
 		Host.SetDevice("com.cytera.buzz", InfoManager.APP_VERSION, 1);
 	}
 
+	// A level started from the menu as a player does: the intro dismissed, all unlocked by the menu logo's cheat
+	// (past level 1), a swipe to its episode's page, a tap on the page (the screen's centre), a tap on its castle.
+	public static void StartLevel(int level, int frames = 150)
+	{
+		Host.LoadScene("LevelSelection");
+		Host.Frames(3);
+		Host.Tap("intro_logo_button");
+		Host.Frames(2);
+		if (level > 1) Host.Tap("gui_menu_logo");
+		for (int e = 0; e < (level - 1) / 15; e++) { Host.Drag(new Vector2(800f, 320f), new Vector2(200f, 320f)); Host.Frames(30); }
+		Host.Touch(new Vector2(480f, 320f), TouchPhase.Began); Host.Frame();
+		Host.Touch(new Vector2(480f, 320f), TouchPhase.Ended); Host.Frames(30);
+		Assert.True(Host.Tap("gui_menucastle_" + ((level - 1) % 15 + 1)));
+		Host.Frames(frames);
+	}
+
 	public static void NoExceptions()
 	{
 		Assert.True(Host.Exceptions.Count == 0, string.Join("\n", Host.Exceptions));
