@@ -40,20 +40,25 @@ public class LevelTests
 		Play.Reset();
 		StartLevel(1, 0);
 		float glassTop = 0f, alienTop = 0f;
-		bool titlePlayed = false;
+		bool titleSkipped = false;
 		for (int i = 0; i < 150; i++)
 		{
 			Host.Frame();
 			GameObject glass = GameObject.Find("glass"), alien = GameObject.Find("alien");
 			if (glass != null) glassTop = Mathf.Max(glassTop, glass.transform.position.y);
 			if (alien != null) alienTop = Mathf.Max(alienTop, alien.transform.position.y);
-			titlePlayed |= TouchManager.GetInstance().m_Environment == TouchManager.Environment.CUTSCENE;
+			if (TouchManager.GetInstance().m_Environment != TouchManager.Environment.CUTSCENE || !Shown("EpisodeTitle")) continue;
+			// the episode title plays (world dimmed, time slowed); a tap skips it
+			Assert.True(Time.timeScale < 0.1f);
+			Host.Touch(new Vector2(480f, 320f), TouchPhase.Began); Host.Frame();
+			Host.Touch(new Vector2(480f, 320f), TouchPhase.Ended); Host.Frames(2);
+			Assert.False(Shown("EpisodeTitle"));
+			titleSkipped = true;
 		}
 
 		Play.NoExceptions();
 		Assert.Equal(new Vector3(0f, 0f, -6f), BuzzManager.GetInstance().transform.position);
-		Assert.True(titlePlayed);
-		Assert.False(Shown("EpisodeTitle"));
+		Assert.True(titleSkipped);
 		Assert.Equal(1f, Time.timeScale);
 		Assert.True(glassTop > 1.5f);
 		Assert.Equal(0.5f, GameObject.Find("glass").transform.position.y, 3);
