@@ -143,4 +143,22 @@ public class PopupTests
 		Assert.Contains("level_connectedbuildings=" + (1 | 3 << 1 | 12000 << 4), File.ReadAllLines(Host.PrefsPath));
 		Play.NoExceptions();
 	}
+
+	[Fact]
+	public void BackKeyInALevelAsksToGoBackToTheMenuAndYesGoesThere()
+	{
+		Play.Reset();
+		Play.StartLevel(1);
+		Host.KeyDown(KeyCode.Escape);
+		Host.Frame();
+		Assert.Equal(PopupManager.PopupWindow.ANDROID_BACKBUTTON_BACKTOMENU, Window);
+		Assert.Equal(0f, Time.timeScale);
+		Host.Tap("confirm");
+		Assert.True(Host.Tap("confirm"));
+		Assert.NotEqual(0f, Time.timeScale);
+		Host.Frames(120);
+		Assert.Equal("LevelSelection", Application.loadedLevelName);
+		Assert.Equal(TouchManager.Environment.LEVEL_SELECTION, TouchManager.GetInstance().m_Environment);
+		Play.NoExceptions();
+	}
 }
