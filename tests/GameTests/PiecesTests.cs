@@ -79,4 +79,52 @@ public class PiecesTests
 		Assert.Equal(1f, InfoManager.GetInstance().GetAchievmentsManager().GetProgres(Achievments.bigEvent.STAR_COMMAND));
 		Play.NoExceptions();
 	}
+
+	static HingeJoint Joint(string name) { return GameObject.Find(name).GetComponent<HingeJoint>(); }
+
+	// Level 43 (level_buttonintro): the mill's motor waits for the opening's end; a hit button turns on its
+	// machine's motor; a contact with a gear reverses both gears, once in 2 s; a wheel in the train's zone reverses
+	// the train's wheels.
+	[Fact]
+	public void ButtonsAndTriggersSwitchMotors()
+	{
+		Play.Reset();
+		Play.StartLevel(43, 0);
+		for (int i = 0; i < 60 && BlockManager.GetInstance().GetState() != BlockManager.BlockManagerStates.STATE_BEGIN_ANIMATION; i++) Host.Frame();
+		Host.Frames(2);
+		Assert.False(Joint("mill").useMotor);
+		Host.Frames(150);
+		Assert.True(Joint("mill").useMotor);
+		Assert.Null(GameObject.Find("mill").GetComponent<FixMotor>());
+
+		Ball ball = ThrowAt(200f);
+		Host.Collide(ball.gameObject, GameObject.Find("ButtonOnOff"));
+		Assert.True(Joint("wheel").useMotor);
+		Assert.True(Shown("ButtonOn") && !Shown("Button_Off"));
+
+		Host.Collide(ball.gameObject, GameObject.Find("gear1"));
+		Host.Collide(ball.gameObject, GameObject.Find("gear1"));
+		Assert.Equal(new Vector3(0f, 0f, -1f), Joint("gear1").axis);
+		Assert.Equal(new Vector3(0f, 0f, -1f), Joint("gear2").axis);
+
+		Host.Collide(GameObject.Find("wheel1"), GameObject.Find("turn"));
+		Assert.Equal(Vector3.left, Joint("wheel1").axis);
+		Assert.Equal(Vector3.left, Joint("wheel2").axis);
+		Play.NoExceptions();
+	}
+
+	// Level 43: the ball stops the train's engine (its wheels' motors), which starts again after 1.5 s.
+	[Fact]
+	public void ATrainStopsWhenHitAndStartsAgain()
+	{
+		Play.Reset();
+		Play.StartLevel(43);
+		Ball ball = ThrowAt(200f);
+		Host.Collide(ball.gameObject, GameObject.Find("Steam_machine"));
+		Host.Frame();
+		Assert.False(Joint("wheel1").useMotor || Joint("wheel2").useMotor);
+		Host.Frames(100);
+		Assert.True(Joint("wheel1").useMotor && Joint("wheel2").useMotor);
+		Play.NoExceptions();
+	}
 }
