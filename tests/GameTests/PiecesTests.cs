@@ -15,7 +15,7 @@ public class PiecesTests
 		Host.Frames(frames);
 	}
 
-	static Ball FlyingBall() { return Object.FindObjectsOfType<Ball>().FirstOrDefault(b => b.m_BallState == Ball.BallState.STATE_SHOT); }
+	static Ball FlyingBall() { return Object.FindObjectsOfType<Ball>().LastOrDefault(b => b.m_BallState == Ball.BallState.STATE_SHOT); }
 
 	static bool Shown(string name) { return GameObject.Find(name) != null; }
 
@@ -125,6 +125,101 @@ public class PiecesTests
 		Assert.False(Joint("wheel1").useMotor || Joint("wheel2").useMotor);
 		Host.Frames(100);
 		Assert.True(Joint("wheel1").useMotor && Joint("wheel2").useMotor);
+		Play.NoExceptions();
+	}
+
+	// Level 49 (level_j_3): the cage (a block named cage holding jessie and other parts) gets one JessieCage, and
+	// Jessie plays her hit when the ball hits the cage.
+	[Fact]
+	public void TheCageHoldsJessieWhoIsHitWithIt()
+	{
+		Play.Reset();
+		Play.StartLevel(49);
+		GameObject cage = GameObject.Find("cage");
+		Assert.Single(cage.GetComponents<JessieCage>());
+		Ball ball = ThrowAt(200f);
+		Host.Collide(ball.gameObject, cage);
+		Assert.True(GameObject.Find("jessie").animation.IsPlaying("jessie_cagehit"));
+		Play.NoExceptions();
+	}
+
+	// A tap anywhere while the ball flies (the ball's action).
+	static void TapInFlight()
+	{
+		Host.Touch(new Vector2(480f, 480f), TouchPhase.Began); Host.Frame();
+		Host.Touch(new Vector2(480f, 480f), TouchPhase.Ended); Host.Frame();
+	}
+
+	// Level 49's second ball, an impact ball: a tap in flight speeds it along its path.
+	[Fact]
+	public void ATapInFlightSpeedsTheImpactBall()
+	{
+		Play.Reset();
+		Play.StartLevel(49);
+		Throw(300f, 60f, 90);
+		Throw(200f, 60f, 20);
+		Ball ball = FlyingBall();
+		Assert.Equal(InfoManager.BallType.TYPE_ImpactBall, ball.m_BallType);
+		Vector3 p0 = ball.transform.position;
+		Host.Frames(4);
+		float before = Vector3.Distance(p0, ball.transform.position);
+		TapInFlight();
+		Vector3 p1 = ball.transform.position;
+		Host.Frames(4);
+		Assert.Equal(2, ball.m_ActionPhase);
+		Assert.True(Vector3.Distance(p1, ball.transform.position) > 2f * before);
+		Play.NoExceptions();
+	}
+
+	// Level 48 (level_j_2): its first ball, a bomb ball, explodes at a tap in flight, pushing the block it reaches,
+	// and is gone; the second, a puffer ball, inflates at a tap and floats up until it pops.
+	[Fact]
+	public void ATapInFlightExplodesTheBombBallAndInflatesThePuffer()
+	{
+		Play.Reset();
+		Play.StartLevel(48);
+		Throw(200f, 60f, 20);
+		Ball bomb = FlyingBall();
+		Assert.Equal(InfoManager.BallType.TYPE_BombBall, bomb.m_BallType);
+		TapInFlight();
+		Assert.Equal("BombTag", bomb.tag);
+		GameObject wood = GameObject.Find("wood");
+		Host.Collide(bomb.gameObject, wood);
+		Assert.True(wood.rigidbody.velocity.magnitude > 5f);
+		Host.Frames(15);
+		Assert.True(bomb == null);
+
+		Host.Frames(60);
+		Throw(200f, 60f, 20);
+		Ball puffer = FlyingBall();
+		Assert.Equal(InfoManager.BallType.TYPE_PufferBall, puffer.m_BallType);
+		float size = puffer.transform.GetChild(0).localScale.x;
+		TapInFlight();
+		Host.Frames(20);
+		Assert.True(puffer.transform.GetChild(0).localScale.x > 5f * size);
+		Assert.True(puffer.constantForce.force.y > 0f);
+		Host.Frames(130);
+		Assert.True(puffer == null);
+		Play.NoExceptions();
+	}
+
+	// Level 49: the ball breaks the laser gift box, whose bonus icon flies to Buzz and gives an auto ball.
+	[Fact]
+	public void ABonusBlockGivesItsBonusBall()
+	{
+		Play.Reset();
+		Play.StartLevel(49);
+		Ball ball = ThrowAt(200f);
+		Assert.Equal(3, GUI_BallCounter.GetInstance().GetActiveBallCount());
+		Host.Collide(ball.gameObject, GameObject.Find("gift"));
+		Host.Frame();
+		Assert.False(Shown("gift"));
+		Assert.True(Shown("#Bonus_Jet"));
+		Host.Frames(40);
+		Assert.False(Shown("#Bonus_Jet"));
+		Assert.Equal(4, GUI_BallCounter.GetInstance().GetActiveBallCount());
+		Assert.Equal(InfoManager.BallType.TYPE_AutoBall, GUI_BallCounter.GetInstance().GetNextBallType());
+		Assert.Equal(InfoManager.BallType.TYPE_AutoBall, BuzzManager.GetInstance().m_Weapon);
 		Play.NoExceptions();
 	}
 }

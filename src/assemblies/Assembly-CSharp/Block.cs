@@ -430,6 +430,11 @@ public class Block : MonoBehaviour
                 SfxManager.GetInstance().Play( SfxManager.Sounds.TS_GlassFall_1a, 1f, 0.8f );
                 break;
                 
+            case BlockType.BLOCK_BONUS_BUZZ:
+            case BlockType.BLOCK_BONUS_LASER:
+                if (col.collider.tag == "BallTag" && --m_HitPoints <= 0)
+                    Dissolve(BuzzManager.Weapon.ALRIZO_BALL);
+                break;
             case BlockType.BLOCK_WOOD:
             case BlockType.BLOCK_WOOD_LIGHT:
             case BlockType.BLOCK_WOOD_HEAVY:
@@ -664,7 +669,6 @@ public class Block : MonoBehaviour
     private void CheckForJesi()
     {
         if(gameObject.name == "cage")
-            for (int tSon = 0; tSon < gameObject.transform.childCount; tSon++)
                 if(gameObject.transform.FindChild("jessie"))
                     gameObject.AddComponent<JessieCage>();
     }
