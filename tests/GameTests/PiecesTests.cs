@@ -222,4 +222,19 @@ public class PiecesTests
 		Assert.Equal(InfoManager.BallType.TYPE_AutoBall, BuzzManager.GetInstance().m_Weapon);
 		Play.NoExceptions();
 	}
+
+	// Level 12: the crate's ObjectSfx loops its sound from when the ball hits it (in place of the ball's own).
+	[Fact]
+	public void AnObjectSoundsOnItsEvent()
+	{
+		Play.Reset();
+		Play.StartLevel(12);
+		Ball ball = ThrowAt(200f);
+		Host.Frames(5);
+		Assert.False(SfxManager.GetInstance().IsPlaying(SfxManager.Sounds.TS_WoodImpact_1a));
+		Host.Collide(ball.gameObject, GameObject.Find("crate"));
+		Host.Frame();
+		Assert.True(SfxManager.GetInstance().IsPlaying(SfxManager.Sounds.TS_WoodImpact_1a));
+		Play.NoExceptions();
+	}
 }
