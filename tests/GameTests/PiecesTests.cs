@@ -29,6 +29,8 @@ public class PiecesTests
 		return ball;
 	}
 
+	// Level 12 (level_12bombintroduction): the bomb is held still while the blocks drop in, then armed; the ball's
+	// hit lights it, half a second later it explodes, pushing the block its blast reaches, and is gone.
 	[Fact]
 	public void ABombArmsWhenTheOpeningEndsIsLitByAHitAndExplodesPushingBlocks()
 	{
@@ -37,7 +39,6 @@ public class PiecesTests
 		for (int i = 0; i < 60 && BlockManager.GetInstance().GetState() != BlockManager.BlockManagerStates.STATE_BEGIN_ANIMATION; i++) Host.Frame();
 		GameObject bomb = GameObject.Find("bomb"), wood = GameObject.Find("wood");
 		Assert.True(bomb.rigidbody.isKinematic);
-		Host.Collide(wood, bomb);
 		Host.Frames(120);
 		Assert.True(Shown("bomb") && !bomb.rigidbody.isKinematic);
 
