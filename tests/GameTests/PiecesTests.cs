@@ -54,6 +54,34 @@ public class PiecesTests
 		Play.NoExceptions();
 	}
 
+	// Level 12: a biscuit block breaks at the ball's third hit, a wooden one shortly after it lands on the ground
+	// (and not by the ball), a metal one never.
+	[Fact]
+	public void BlocksTakeTheBallsHitsByTheirMaterial()
+	{
+		Play.Reset();
+		Play.StartLevel(12);
+		Ball ball = ThrowAt(200f);
+		GameObject biscuit = GameObject.Find("biscuit"), wood = GameObject.Find("wood"), metal = GameObject.Find("metal");
+		for (int hit = 1; hit <= 3; hit++)
+		{
+			Assert.True(Shown("biscuit"));
+			Host.Collide(ball.gameObject, biscuit);
+			Host.Collide(ball.gameObject, metal);
+			Host.Collide(ball.gameObject, wood);
+			Host.Frame();
+		}
+		Host.Frames(20);
+		Assert.False(Shown("biscuit"));
+		Assert.True(Shown("metal") && Shown("wood"));
+		wood.rigidbody.velocity = Vector3.down * 5f;	// the host's physics: the block falls on the ground
+		Host.Collide(wood, GameObject.Find("Ground"));
+		Host.Frames(20);
+		Assert.False(Shown("wood"));
+		Assert.True(Shown("metal"));
+		Play.NoExceptions();
+	}
+
 	// Level 54 (level_nb_27_starpipe): the ball thrown into the pipe's front comes out at its back, at the star.
 	[Fact]
 	public void APipeSwallowsTheBallCarriesItAndEjectsItAtTheStarThatCountsOnce()

@@ -430,6 +430,7 @@ public class Block : MonoBehaviour
                 SfxManager.GetInstance().Play( SfxManager.Sounds.TS_GlassFall_1a, 1f, 0.8f );
                 break;
                 
+            case BlockType.BLOCK_BISCUIT:
             case BlockType.BLOCK_BONUS_BUZZ:
             case BlockType.BLOCK_BONUS_LASER:
                 if (col.collider.tag == "BallTag" && --m_HitPoints <= 0)
