@@ -60,7 +60,6 @@ public class TextManager : MonoBehaviour
 	private const string MATERIALS_PATH = "Prefabs/Game_Logic/Materials/";
 
 	private const string SPEAKER_PREFIX = "C_Dialog";
-	private const float SUBTITLE_TIME = 5f;
 	private const float SUBTITLE_SCALE = 0.35f;
 
 	// Singleton
@@ -70,7 +69,6 @@ public class TextManager : MonoBehaviour
 	private Material[] m_Materials = null;
 	private List<Subtitle> m_Subtitles = new List<Subtitle>();
 	private GameObject m_Subtitle = null;
-	private float m_SubtitleTimeStamp = 0f;
 	private bool m_ReadyForSkip = false;
 
 	public static TextManager GetInstance()
@@ -270,7 +268,7 @@ public class TextManager : MonoBehaviour
 
 	void Update()
 	{
-		if (m_Subtitle != null && (m_ReadyForSkip || Time.time - m_SubtitleTimeStamp > SUBTITLE_TIME))
+		if (m_Subtitle != null && m_ReadyForSkip)
 		{
 			ShowNextSubtitle();
 		}
@@ -316,7 +314,6 @@ public class TextManager : MonoBehaviour
 		l_Line.transform.localPosition = Vector3.down * 1.5f;
 
 		m_Subtitle.transform.localScale = Vector3.one * SUBTITLE_SCALE;
-		m_SubtitleTimeStamp = Time.time;
 
 		UpdateGuiPos();
 	}
