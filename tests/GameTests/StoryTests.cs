@@ -46,4 +46,26 @@ public class StoryTests
 		Assert.Equal(4, GUI_BallCounter.GetInstance().GetActiveBallCount());
 		Play.NoExceptions();
 	}
+
+	// Level 5 teaches metal blocks: time slows, its texts and then its continue button show; a tap on the button
+	// dismisses the board and time runs again.
+	[Fact]
+	public void ATutorialLevelShowsItsTextsAndContinueButtonInSlowTimeUntilDismissed()
+	{
+		Play.Reset();
+		Play.StartLevel(5, 0);
+		while (TouchManager.GetInstance().m_Environment != TouchManager.Environment.CUTSCENE) Host.Frame();
+		Assert.Equal(0.05f, Time.timeScale);
+		Assert.False(Shown("exit"));
+		Host.Frames(150);
+		Assert.True(Shown("METAL BLOCKS ARE TOUGH.") && Shown("HIT THEM HARD TO KNOCK THEM OVER!") && Shown("CONTINUE"));
+		Assert.Equal(0.05f, Time.timeScale);
+
+		Assert.True(Host.Tap("exit"));
+		Host.Frames(60);
+		Assert.False(Shown("METAL BLOCKS ARE TOUGH.") || Shown("CONTINUE"));
+		Assert.Equal(1f, Time.timeScale);
+		Assert.Equal(TouchManager.Environment.INGAME, TouchManager.GetInstance().m_Environment);
+		Play.NoExceptions();
+	}
 }
