@@ -68,4 +68,43 @@ public class StoryTests
 		Assert.Equal(TouchManager.Environment.INGAME, TouchManager.GetInstance().m_Environment);
 		Play.NoExceptions();
 	}
+
+	static int Fireworks() { return Object.FindObjectsOfType<GameObject>().Count(g => g.name.StartsWith("FX_Fireworks")); }
+
+	// Level 15 ends episode 1 in Andy's room (rainy); the reward screen shrinks the room and tints its floor blue; Next
+	// opens the episode-end popup, which sets off fireworks; its confirm goes to the menu, which hides the room, kept for
+	// the next levels with episode 2's sunset. (The popup skips the end of the next touch: confirm is tapped twice.)
+	[Fact]
+	public void AndysRoomIsKeptAcrossLevelsTintedPerEpisodeAndShrunkOnTheRewardTheEpisodeEndSetsOffFireworks()
+	{
+		Play.Reset();
+		Play.StartLevel(15);
+		GameObject room = GameObject.Find("#AndysRoom");
+		Renderer cylinder = room.transform.Find("AR_CylinderNew").renderer, floor = room.transform.Find("AR_FloorNew").renderer;
+		Assert.Equal(Vector3.one * 1.5f, room.transform.localScale);
+		Assert.Equal("andysroomcylinder_rainy", cylinder.material.mainTexture.name);
+		Assert.Equal(Color.white, floor.material.color);
+
+		Vector2 buzz = Host.ScreenPointOf(GameObject.FindGameObjectWithTag("Player")).Value;
+		Host.Drag(buzz, new Vector2(buzz.x, 60f));
+		for (int i = 0; i < 120 && Shown("glass"); i++) Host.Frame();
+		Host.Collide(GameObject.Find("alien"), GameObject.Find("Ground"));
+		for (int i = 0; i < 900 && !Shown("buttonNext_envelope"); i++) Host.Frame();
+		Assert.Equal(new Vector3(0.3f, 0.25f, 0.3f), room.transform.localScale);
+		Assert.Equal(new Color(95f / 256f, 121f / 256f, 1f, 188f / 256f), floor.material.color);
+
+		Assert.Equal(0, Fireworks());
+		Assert.True(Host.Tap("buttonNext_envelope"));
+		Host.Frames(120);
+		Assert.True(Shown("confirm"));
+		Assert.True(Fireworks() > 3);
+		Host.Tap("confirm");
+		Assert.True(Host.Tap("confirm"));
+		Host.Frames(150);
+		Assert.Equal("LevelSelection", Application.loadedLevelName);
+		Assert.Equal(0, Fireworks());
+		Assert.True(room != null && !room.active);
+		Assert.Equal("andysroomcylinder_sunset", cylinder.material.mainTexture.name);
+		Play.NoExceptions();
+	}
 }
