@@ -97,6 +97,8 @@ namespace UnityEngine
 			set { m_Clip = value; if (value != null && Find(value.name) == null) Add(value, value.name); }
 		}
 		public bool playAutomatically { get; set; }
+		// For scene and prefab files: clips of some length, "name:length" joined by ';' (art that is not here).
+		internal string clips { set { foreach (string c in value.Split(';')) { string[] p = c.Split(':'); Add(new AnimationClip(p[0], float.Parse(p[1], System.Globalization.CultureInfo.InvariantCulture)), p[0]); } } }
 		// The default wrap mode; setting it sets it on every state, as Unity does.
 		public WrapMode wrapMode
 		{

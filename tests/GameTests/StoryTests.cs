@@ -107,4 +107,30 @@ public class StoryTests
 		Assert.Equal("andysroomcylinder_sunset", cylinder.material.mainTexture.name);
 		Play.NoExceptions();
 	}
+
+	// The intro cut-scene (nothing in the game opens it: the host does, after the menu has started the game) plays its
+	// four scenes, then the letter; a tap on it loads level 1.
+	[Fact]
+	public void TheIntroCutscenePlaysItsScenesShowsTheLetterAndATapMovesOnToLevel1()
+	{
+		Play.Reset();
+		Host.LoadScene("LevelSelection");
+		Host.Frames(3);
+		Host.Tap("intro_logo_button");
+		Host.LoadScene("level_intro");
+		Host.Frame();
+		Assert.Equal(TouchManager.Environment.CUTSCENE, TouchManager.GetInstance().m_Environment);
+		Assert.True(Shown("cutsceneA02_woodyflower") && !Shown("cutsceneA01_bookopen") && !Shown("cutsceneA04_jessiekidnapped"));
+		Host.Frames(30);
+		Assert.False(Shown("_TutorialLetter"));
+		Host.Frames(60);
+		Assert.True(Shown("cutsceneA04_jessiekidnapped") && !Shown("cutsceneA02_woodyflower"));
+		Assert.True(Shown("_TutorialLetter"));
+
+		Assert.True(Host.Tap("dismiss"));
+		Host.Frames(150);
+		Assert.Equal("level_connectedbuildings", Application.loadedLevelName);
+		Assert.Equal(TouchManager.Environment.INGAME, TouchManager.GetInstance().m_Environment);
+		Play.NoExceptions();
+	}
 }

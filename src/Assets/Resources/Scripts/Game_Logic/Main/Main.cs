@@ -27,7 +27,8 @@ public class Main : MonoBehaviour
     // Buzz's bones and world centre first (CameraManager comes with them, and its
     // Update asks SlingManager early, so the sling is made in this same frame),
     // the GUI camera before the counters that place themselves with it, the balls
-    // before the sling that takes one, the aliens before the blocks that wake them.
+    // before the sling that takes one, the sling before the aliens (a level without
+    // aliens, a cut-scene, freezes it), the aliens before the blocks that wake them.
     void Start()
     {
         BuzzManager.GetInstance().Init();
@@ -35,10 +36,10 @@ public class Main : MonoBehaviour
         TouchManager.GetInstance().Init(false);
         BallManager.GetInstance().Init();
         GUI_BallCounter.GetInstance().Init();
+        SlingManager.GetInstance().Init();
         AlienManager.GetInstance().Init();
         GUI_AlienManager.GetInstance().Init(AlienManager.GetInstance().GetSumOfAliens());
         BlockManager.GetInstance().Init();
-        SlingManager.GetInstance().Init();
         ScoreManager.GetInstance().Init();
     }
 
