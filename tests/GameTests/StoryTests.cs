@@ -66,6 +66,10 @@ public class StoryTests
 		Assert.False(Shown("METAL BLOCKS ARE TOUGH.") || Shown("CONTINUE"));
 		Assert.Equal(1f, Time.timeScale);
 		Assert.Equal(TouchManager.Environment.INGAME, TouchManager.GetInstance().m_Environment);
+		Vector2 buzz = Host.ScreenPointOf(GameObject.FindGameObjectWithTag("Player")).Value;
+		Host.Drag(buzz, new Vector2(buzz.x, 60f));
+		Host.Frames(20);
+		Assert.Equal(3, GUI_BallCounter.GetInstance().GetActiveBallCount());
 		Play.NoExceptions();
 	}
 
