@@ -27,8 +27,8 @@ public class Main : MonoBehaviour
     // Buzz's bones and world centre first (CameraManager comes with them, and its
     // Update asks SlingManager early, so the sling is made in this same frame),
     // the GUI camera before the counters that place themselves with it, the balls
-    // before the sling that takes one, the sling and GUI before the aliens (a level
-    // without aliens freezes them), the aliens before the blocks that wake them.
+    // before the sling that takes one, the sling before the aliens (a level without
+    // aliens, a cut-scene, freezes it), the aliens before the blocks that wake them.
     void Start()
     {
         BuzzManager.GetInstance().Init();
