@@ -148,6 +148,20 @@ public class LevelTests
 	}
 
 	[Fact]
+	public void NextOnTheRewardScreenLoadsTheNextLevel()
+	{
+		Play.Reset();
+		Play.StartLevel(1);
+		BreakTheTower();
+		for (int i = 0; i < 900 && !Shown("buttonNext_envelope"); i++) Host.Frame();
+		Assert.True(Host.Tap("buttonNext_envelope"));
+		Host.Frames(150);
+		Assert.Equal("level_dominonorun", Application.loadedLevelName);
+		Assert.Equal(3, GUI_BallCounter.GetInstance().GetActiveBallCount());	// level 2's balls
+		Play.NoExceptions();
+	}
+
+	[Fact]
 	public void NoBallsLeftWithTheAlienAliveFailsAndRetryLoadsTheLevelAgain()
 	{
 		Play.Reset();
