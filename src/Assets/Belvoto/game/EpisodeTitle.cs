@@ -181,5 +181,6 @@ public class EpisodeTitle : MonoBehaviour {
             m_Sound = SfxManager.Sounds.TS_Episode4_1a;
             break;
 		}
+		SfxManager.GetInstance().Play(m_Sound);
 	}
 }

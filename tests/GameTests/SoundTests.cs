@@ -1,0 +1,56 @@
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+// Sounds (L8) and achievements (L9) through level 1 (examples/Play/Scenes/level_connectedbuildings.scene) as the game
+// plays it. The clips are blank: a sound that played has its AudioSource (SfxManager makes one the first time a sound
+// plays) with a clip of the sound's name; a looping one is still playing.
+public class SoundTests
+{
+	static bool Loaded(string clip) { return Object.FindObjectsOfType<AudioSource>().Any(a => a.clip != null && a.clip.name == clip); }
+	static bool Playing(string clip) { return Object.FindObjectsOfType<AudioSource>().Any(a => a.clip != null && a.clip.name == clip && a.isPlaying); }
+	static string[] Voices() { return Object.FindObjectsOfType<AudioSource>().Select(a => a.clip.name).Where(n => n.Contains("Comment") || n.StartsWith("TS_Buzz_")).ToArray(); }
+	static bool Shown(string name) { return GameObject.Find(name) != null; }
+
+	// A save with the options (music 1, sounds 2, language << 2) and more; level 1 started from the menu.
+	static void StartLevel1(int options, params string[] more)
+	{
+		Play.Reset();
+		File.WriteAllLines(Host.PrefsPath, new[] { "rms_version=650", "episode=1", "opts=" + options }.Concat(more));
+		Play.StartLevel(1);
+	}
+
+	// A throw that breaks the glass; the ball on the ground, the alien on the ground (the host's contacts).
+	static void BreakTheTowerAndKillTheAlien()
+	{
+		Vector2 from = Host.ScreenPointOf(GameObject.FindGameObjectWithTag("Player")).Value;
+		Host.Drag(from, new Vector2(from.x, 60f));
+		for (int i = 0; i < 120 && Shown("glass"); i++) Host.Frame();
+		Host.Collide(Object.FindObjectsOfType<Ball>().First(b => b.m_BallState == Ball.BallState.STATE_SHOT).gameObject, GameObject.Find("Ground"));
+		Host.Collide(GameObject.Find("alien"), GameObject.Find("Ground"));
+		Host.Frame();
+	}
+
+	static void WaitForTheRewardScreen() { for (int i = 0; i < 900 && !Shown("buttonNext_envelope"); i++) Host.Frame(); }
+
+	[Fact]
+	public void TheLevelPlaysItsEpisodeThemeTitleAndEffectsThenTheEndMusicByStarsAndCrickets()
+	{
+		StartLevel1(3);
+		Assert.True(Playing("TS_SpaceTheme_1a"));
+		Assert.True(Loaded("TS_Episode1_1a"));
+		BreakTheTowerAndKillTheAlien();
+		Assert.True(Loaded("TS_BuzzShoot_1a") && Loaded("TS_BallFly_1a") && Loaded("TS_GlassFall_1a"));
+		Assert.True(Loaded("TS_BallBounce_1a") && Loaded("TS_AlienSqueak_1a"));
+
+		WaitForTheRewardScreen();
+		Assert.Equal(2, ScoreManager.GetInstance().m_EarnedRewardStars);
+		Assert.True(Loaded("TS_WinningStinger_2Stars_1a"));
+		Assert.False(Playing("TS_SpaceTheme_1a"));
+		Assert.False(Loaded("TS_WinningStinger_3Stars_1a") || Loaded("TS_WinningStinger_1Stars_1a"));
+		Host.Frames(600);
+		Assert.True(Playing("TS_Crickets_1a"));
+		Play.NoExceptions();
+	}
+}
