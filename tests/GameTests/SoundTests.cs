@@ -53,4 +53,25 @@ public class SoundTests
 		Assert.True(Playing("TS_Crickets_1a"));
 		Play.NoExceptions();
 	}
+
+	[Fact]
+	public void BreakingTheFiftiethGlassCompletesGlassBreakerSavesItAndShowsItsCardOnTheRewardScreen()
+	{
+		StartLevel1(3, "ach2=4900");	// glass breaker: 49 of 50
+		BreakTheTowerAndKillTheAlien();
+		Achievments ach = InfoManager.GetInstance().GetAchievmentsManager();
+		Assert.Equal(50f, ach.GetProgres(Achievments.bigEvent.GLASS_BREAK));
+		Assert.Equal(1f, ach.GetProgres(Achievments.bigEvent.UNLOCKER));
+
+		WaitForTheRewardScreen();
+		Host.Frames(120);
+		string[] saved = File.ReadAllLines(Host.PrefsPath);
+		Assert.Contains("ach2=5000", saved);
+		Assert.Contains("ach22=100", saved);
+		GameObject card = GameObject.Find("gui_achievementresult(Clone)");
+		Assert.Contains(card.transform.GetChild(1).Cast<Transform>(), t => t.name == "GLASS BREAKER");
+		Assert.Single(Object.FindObjectsOfType<Transform>(), t => t.name == "gui_achievementresult(Clone)");
+		Assert.True(Loaded("TS_Achievement_1a"));
+		Play.NoExceptions();
+	}
 }
