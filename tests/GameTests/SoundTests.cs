@@ -13,11 +13,11 @@ public class SoundTests
 	static string[] Voices() { return Object.FindObjectsOfType<AudioSource>().Select(a => a.clip.name).Where(n => n.Contains("Comment") || n.StartsWith("TS_Buzz_")).ToArray(); }
 	static bool Shown(string name) { return GameObject.Find(name) != null; }
 
-	// A save with the options (music 1, sounds 2, language << 2) and more; level 1 started from the menu.
-	static void StartLevel1(int options, params string[] more)
+	// A save (music and sounds on, English) and more; level 1 started from the menu.
+	static void StartLevel1(params string[] more)
 	{
 		Play.Reset();
-		File.WriteAllLines(Host.PrefsPath, new[] { "rms_version=650", "episode=1", "opts=" + options }.Concat(more));
+		File.WriteAllLines(Host.PrefsPath, new[] { "rms_version=650", "episode=1", "opts=3" }.Concat(more));
 		Play.StartLevel(1);
 	}
 
@@ -37,12 +37,13 @@ public class SoundTests
 	[Fact]
 	public void TheLevelPlaysItsEpisodeThemeTitleAndEffectsThenTheEndMusicByStarsAndCrickets()
 	{
-		StartLevel1(3);
+		StartLevel1();
 		Assert.True(Playing("TS_SpaceTheme_1a"));
 		Assert.True(Loaded("TS_Episode1_1a"));
 		BreakTheTowerAndKillTheAlien();
 		Assert.True(Loaded("TS_BuzzShoot_1a") && Loaded("TS_BallFly_1a") && Loaded("TS_GlassFall_1a"));
 		Assert.True(Loaded("TS_BallBounce_1a") && Loaded("TS_AlienSqueak_1a"));
+		Assert.All(Voices(), v => Assert.EndsWith("_en", v));	// a voice, if the last one said leaves room for it
 
 		WaitForTheRewardScreen();
 		Assert.Equal(2, ScoreManager.GetInstance().m_EarnedRewardStars);
@@ -57,7 +58,7 @@ public class SoundTests
 	[Fact]
 	public void BreakingTheFiftiethGlassCompletesGlassBreakerSavesItAndShowsItsCardOnTheRewardScreen()
 	{
-		StartLevel1(3, "ach2=4900");	// glass breaker: 49 of 50
+		StartLevel1("ach2=4900");	// glass breaker: 49 of 50
 		BreakTheTowerAndKillTheAlien();
 		Achievments ach = InfoManager.GetInstance().GetAchievmentsManager();
 		Assert.Equal(50f, ach.GetProgres(Achievments.bigEvent.GLASS_BREAK));
