@@ -43,7 +43,8 @@ public class SoundTests
 		BreakTheTowerAndKillTheAlien();
 		Assert.True(Loaded("TS_BuzzShoot_1a") && Loaded("TS_BallFly_1a") && Loaded("TS_GlassFall_1a"));
 		Assert.True(Loaded("TS_BallBounce_1a") && Loaded("TS_AlienSqueak_1a"));
-		Assert.All(Voices(), v => Assert.EndsWith("_en", v));	// a voice, if the last one said leaves room for it
+		// the voice said, in English (none if the time of the last comment, a static of AlienManager, holds it back)
+		Assert.All(Voices(), v => Assert.EndsWith("_en", v));
 
 		WaitForTheRewardScreen();
 		Assert.Equal(2, ScoreManager.GetInstance().m_EarnedRewardStars);
