@@ -1,6 +1,9 @@
 // Test helper: the host's part for the game's tests (a fresh world, the example's scenes, touches by name).
 using System;
+using System.Collections.Generic;
 using System.IO;
+using System.Linq;
+using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -17,9 +20,17 @@ static class Play
 		return dir;
 	}
 
-	// A fresh world, as a new run of the player: screen, scene folder, an empty save, the device.
+	// The game's static fields as a new run of the player has them (read before any test ran the game).
+	static readonly Dictionary<FieldInfo, object> s_Statics = typeof(InfoManager).Assembly.GetTypes()
+		.Where(t => !t.IsGenericTypeDefinition)
+		.SelectMany(t => t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+		.Where(f => !f.IsLiteral && !f.IsInitOnly)
+		.ToDictionary(f => f, f => f.GetValue(null));
+
+	// A fresh world, as a new run of the player: the game's statics, screen, scene folder, an empty save, the device.
 	public static void Reset()
 	{
+		foreach (var s in s_Statics) s.Key.SetValue(null, s.Value);
 		Host.Reset();
 		Host.SetScreen(960, 640);
 		Host.SceneFolder = Path.Combine(Root, "examples", "Play", "Scenes");
