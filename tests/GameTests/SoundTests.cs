@@ -43,7 +43,8 @@ public class SoundTests
 		BreakTheTowerAndKillTheAlien();
 		Assert.True(Loaded("TS_BuzzShoot_1a") && Loaded("TS_BallFly_1a") && Loaded("TS_GlassFall_1a"));
 		Assert.True(Loaded("TS_BallBounce_1a") && Loaded("TS_AlienSqueak_1a"));
-		// the voice said, in English (none if the time of the last comment, a static of AlienManager, holds it back)
+		// the voice said, in English
+		Assert.NotEmpty(Voices());
 		Assert.All(Voices(), v => Assert.EndsWith("_en", v));
 
 		WaitForTheRewardScreen();
