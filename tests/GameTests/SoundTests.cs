@@ -57,6 +57,18 @@ public class SoundTests
 		Play.NoExceptions();
 	}
 
+	[Theory]
+	[InlineData(TextsFile.lang.FR, "_fr")]	// French has its own voices
+	[InlineData(TextsFile.lang.IT, "_en")]	// Italian has none: English
+	public void VoicesAreInTheChosenLanguageOrInEnglishWhereItHasNone(TextsFile.lang language, string suffix)
+	{
+		StartLevel1("opts=" + (3 | (int)language << 2));
+		BreakTheTowerAndKillTheAlien();
+		Assert.NotEmpty(Voices());
+		Assert.All(Voices(), v => Assert.EndsWith(suffix, v));
+		Play.NoExceptions();
+	}
+
 	[Fact]
 	public void BreakingTheFiftiethGlassCompletesGlassBreakerSavesItAndShowsItsCardOnTheRewardScreen()
 	{
