@@ -7,20 +7,6 @@ using Xunit;
 // one alien at the world centre.
 public class LevelTests
 {
-	static Vector2 BuzzOnScreen() { return Host.ScreenPointOf(GameObject.FindGameObjectWithTag("Player")).Value; }
-
-	// A drag from Buzz pulled down to y, released; then the given frames.
-	static void Throw(float x, float y, int frames)
-	{
-		Vector2 from = BuzzOnScreen();
-		Host.Drag(from, new Vector2(from.x + x, y));
-		Host.Frames(frames);
-	}
-
-	static Ball FlyingBall() { return Object.FindObjectsOfType<Ball>().FirstOrDefault(b => b.m_BallState == Ball.BallState.STATE_SHOT); }
-
-	static bool Shown(string name) { return GameObject.Find(name) != null; }
-
 	[Fact]
 	public void LevelStartsItsManagersInOrderAndBecomesPlayable()
 	{
@@ -34,12 +20,12 @@ public class LevelTests
 			GameObject glass = GameObject.Find("glass"), alien = GameObject.Find("alien");
 			if (glass != null) glassTop = Mathf.Max(glassTop, glass.transform.position.y);
 			if (alien != null) alienTop = Mathf.Max(alienTop, alien.transform.position.y);
-			if (TouchManager.GetInstance().m_Environment != TouchManager.Environment.CUTSCENE || !Shown("EpisodeTitle")) continue;
+			if (TouchManager.GetInstance().m_Environment != TouchManager.Environment.CUTSCENE || !Play.Shown("EpisodeTitle")) continue;
 			// the episode title plays (world dimmed, time slowed); a tap skips it
 			Assert.True(Time.timeScale < 0.1f);
 			Host.Touch(new Vector2(480f, 320f), TouchPhase.Began); Host.Frame();
 			Host.Touch(new Vector2(480f, 320f), TouchPhase.Ended); Host.Frames(2);
-			Assert.False(Shown("EpisodeTitle"));
+			Assert.False(Play.Shown("EpisodeTitle"));
 			titleSkipped = true;
 		}
 
@@ -56,9 +42,9 @@ public class LevelTests
 		Assert.Equal(BlockManager.BlockManagerStates.STATE_PLAY, BlockManager.GetInstance().GetState());
 		Assert.Equal(TouchManager.Environment.INGAME, TouchManager.GetInstance().m_Environment);
 		Assert.Equal(5, GUI_BallCounter.GetInstance().GetActiveBallCount());
-		Assert.True(Shown("bg0") && Shown("bg4"));
-		Assert.True(Shown("GUI_Alien_Container_0") && !Shown("GUI_Alien_Container_1"));
-		Assert.True(Shown("SCORE") && Shown("00000"));
+		Assert.True(Play.Shown("bg0") && Play.Shown("bg4"));
+		Assert.True(Play.Shown("GUI_Alien_Container_0") && !Play.Shown("GUI_Alien_Container_1"));
+		Assert.True(Play.Shown("SCORE") && Play.Shown("00000"));
 	}
 
 	[Fact]
@@ -66,16 +52,16 @@ public class LevelTests
 	{
 		Play.Reset();
 		Play.StartLevel(1);
-		Vector2 from = BuzzOnScreen();
+		Vector2 from = Play.BuzzOnScreen();
 		Host.Touch(from, TouchPhase.Began); Host.Frame();
 		for (int i = 1; i <= 10; i++) { Host.Touch(new Vector2(from.x, from.y - 32f * i), TouchPhase.Moved); Host.Frame(); }
 		Assert.True(SlingManager.GetInstance().HasSlingShot());
 		Assert.Equal(BuzzManager.State.HOLD, BuzzManager.GetInstance().m_State);
-		Assert.True(Shown("gui_aiming_radar(Clone)") && Shown("#Slingshot_Target"));
+		Assert.True(Play.Shown("gui_aiming_radar(Clone)") && Play.Shown("#Slingshot_Target"));
 
 		Host.Touch(new Vector2(from.x, from.y - 320f), TouchPhase.Ended);
 		Host.Frames(20);
-		Ball ball = FlyingBall();
+		Ball ball = Play.FlyingBall();
 		Assert.NotNull(ball);
 		Assert.Equal(4, GUI_BallCounter.GetInstance().GetActiveBallCount());
 		float z = ball.transform.position.z;
@@ -97,8 +83,8 @@ public class LevelTests
 	// The thrown ball breaks the glass block in its way; the alien it held falls to the ground (the host's contact).
 	static void BreakTheTower()
 	{
-		Throw(0f, 60f, 0);
-		for (int i = 0; i < 120 && Shown("glass"); i++) Host.Frame();
+		Play.Throw(0f, 60f, 0);
+		for (int i = 0; i < 120 && Play.Shown("glass"); i++) Host.Frame();
 		Host.Collide(GameObject.Find("alien"), GameObject.Find("Ground"));
 		Host.Frame();
 	}
@@ -108,18 +94,18 @@ public class LevelTests
 	{
 		Play.Reset();
 		Play.StartLevel(1);
-		Throw(0f, 60f, 15);
-		Ball ball = FlyingBall();
-		for (int i = 0; i < 120 && Shown("glass"); i++) Host.Frame();
-		Assert.False(Shown("glass"));
+		Play.Throw(0f, 60f, 15);
+		Ball ball = Play.FlyingBall();
+		for (int i = 0; i < 120 && Play.Shown("glass"); i++) Host.Frame();
+		Assert.False(Play.Shown("glass"));
 		Assert.True(Vector3.Distance(ball.transform.position, new Vector3(0f, 0.5f, 0f)) < 1.5f);
 		Host.Frames(10);
-		Assert.True(Shown("00025"));
+		Assert.True(Play.Shown("00025"));
 
 		Host.Collide(GameObject.Find("alien"), GameObject.Find("Ground"));
 		Host.Frames(10);
 		Assert.Equal(0, AlienManager.GetInstance().GetLeftLive());
-		Assert.True(Shown("500") && Shown("00525"));
+		Assert.True(Play.Shown("500") && Play.Shown("00525"));
 		Play.NoExceptions();
 	}
 
@@ -129,12 +115,12 @@ public class LevelTests
 		Play.Reset();
 		Play.StartLevel(1);
 		BreakTheTower();
-		for (int i = 0; i < 900 && !Shown("buttonNext_envelope"); i++) Host.Frame();
+		for (int i = 0; i < 900 && !Play.Shown("buttonNext_envelope"); i++) Host.Frame();
 
 		Assert.Equal(TouchManager.Environment.REWARD_SCREEN, TouchManager.GetInstance().m_Environment);
-		Assert.True(Shown("buttonMenu_envelope") && Shown("buttonPrev_envelope"));
-		Assert.True(Shown("Star_A") && Shown("Star_B") && !Shown("Star_C"));
-		Assert.True(Shown("LabelNewHiScore"));
+		Assert.True(Play.Shown("buttonMenu_envelope") && Play.Shown("buttonPrev_envelope"));
+		Assert.True(Play.Shown("Star_A") && Play.Shown("Star_B") && !Play.Shown("Star_C"));
+		Assert.True(Play.Shown("LabelNewHiScore"));
 		Assert.Equal(2, ScoreManager.GetInstance().m_EarnedRewardStars);
 		// level 1: unlocked, 2 stars, hi-score 500 (alien) + 25 (glass) + 4 * 2500 (balls left); level 2 unlocked
 		string[] saved = File.ReadAllLines(Host.PrefsPath);
@@ -153,7 +139,7 @@ public class LevelTests
 		Play.Reset();
 		Play.StartLevel(1);
 		BreakTheTower();
-		for (int i = 0; i < 900 && !Shown("buttonNext_envelope"); i++) Host.Frame();
+		for (int i = 0; i < 900 && !Play.Shown("buttonNext_envelope"); i++) Host.Frame();
 		Assert.True(Host.Tap("buttonNext_envelope"));
 		Host.Frames(150);
 		Assert.Equal("level_dominonorun", Application.loadedLevelName);
@@ -166,23 +152,23 @@ public class LevelTests
 	{
 		Play.Reset();
 		Play.StartLevel(1);
-		for (int i = 0; i < 5; i++) Throw(300f, 60f, 40);
+		for (int i = 0; i < 5; i++) Play.Throw(300f, 60f, 40);
 		Assert.Equal(0, GUI_BallCounter.GetInstance().GetActiveBallCount());
-		for (int i = 0; i < 900 && !Shown("buttonPrev_envelope"); i++) Host.Frame();
+		for (int i = 0; i < 900 && !Play.Shown("buttonPrev_envelope"); i++) Host.Frame();
 
-		Assert.True(Shown("_FailScreen(Clone)"));
+		Assert.True(Play.Shown("_FailScreen(Clone)"));
 		Assert.Equal(1, AlienManager.GetInstance().GetLeftLive());
 		Assert.True(Host.Tap("buttonPrev_envelope"));
 		Host.Frames(150);
 
 		Assert.Equal("level_connectedbuildings", Application.loadedLevelName);
 		Assert.True(InfoManager.GetInstance().m_IsThisLevelRestarted);
-		Assert.False(Shown("_FailScreen(Clone)"));
-		Assert.True(Shown("glass") && Shown("alien"));
+		Assert.False(Play.Shown("_FailScreen(Clone)"));
+		Assert.True(Play.Shown("glass") && Play.Shown("alien"));
 		Assert.Equal(5, GUI_BallCounter.GetInstance().GetActiveBallCount());
 		Assert.Equal(TouchManager.Environment.INGAME, TouchManager.GetInstance().m_Environment);
-		Throw(0f, 60f, 20);
-		Assert.NotNull(FlyingBall());
+		Play.Throw(0f, 60f, 20);
+		Assert.NotNull(Play.FlyingBall());
 		Play.NoExceptions();
 	}
 }

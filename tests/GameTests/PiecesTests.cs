@@ -5,26 +5,12 @@ using Xunit;
 // L3's level pieces and L4's special balls, each in a level of the level table, started from the menu.
 public class PiecesTests
 {
-	static Vector2 BuzzOnScreen() { return Host.ScreenPointOf(GameObject.FindGameObjectWithTag("Player")).Value; }
-
-	// A drag from Buzz pulled down to y (x to the side), released; then the given frames.
-	static void Throw(float x, float y, int frames)
-	{
-		Vector2 from = BuzzOnScreen();
-		Host.Drag(from, new Vector2(from.x + x, y));
-		Host.Frames(frames);
-	}
-
-	static Ball FlyingBall() { return Object.FindObjectsOfType<Ball>().LastOrDefault(b => b.m_BallState == Ball.BallState.STATE_SHOT); }
-
-	static bool Shown(string name) { return GameObject.Find(name) != null; }
-
 	// A throw to the side by x (200: to the left, the level's pieces), then frames until the ball leaves its
 	// path on what it hit (it is then dynamic); the flying ball.
 	static Ball ThrowAt(float x)
 	{
-		Throw(x, 60f, 15);
-		Ball ball = FlyingBall();
+		Play.Throw(x, 60f, 15);
+		Ball ball = Play.FlyingBall();
 		for (int i = 0; i < 90 && ball.rigidbody.isKinematic; i++) Host.Frame();
 		return ball;
 	}
@@ -40,16 +26,16 @@ public class PiecesTests
 		GameObject bomb = GameObject.Find("bomb"), wood = GameObject.Find("wood");
 		Assert.True(bomb.rigidbody.isKinematic);
 		Host.Frames(120);
-		Assert.True(Shown("bomb") && !bomb.rigidbody.isKinematic);
+		Assert.True(Play.Shown("bomb") && !bomb.rigidbody.isKinematic);
 
 		Ball ball = ThrowAt(200f);
 		Host.Collide(ball.gameObject, bomb);
 		Host.Frames(20);
-		Assert.True(Shown("bomb"));
+		Assert.True(Play.Shown("bomb"));
 		Host.Frames(13);
 		Host.Collide(bomb, wood);
 		Host.Frames(10);
-		Assert.False(Shown("bomb"));
+		Assert.False(Play.Shown("bomb"));
 		Assert.True(wood.rigidbody.velocity.x < -5f);
 		Play.NoExceptions();
 	}
@@ -65,20 +51,20 @@ public class PiecesTests
 		GameObject biscuit = GameObject.Find("biscuit"), wood = GameObject.Find("wood"), metal = GameObject.Find("metal");
 		for (int hit = 1; hit <= 3; hit++)
 		{
-			Assert.True(Shown("biscuit"));
+			Assert.True(Play.Shown("biscuit"));
 			Host.Collide(ball.gameObject, biscuit);
 			Host.Collide(ball.gameObject, metal);
 			Host.Collide(ball.gameObject, wood);
 			Host.Frame();
 		}
 		Host.Frames(20);
-		Assert.False(Shown("biscuit"));
-		Assert.True(Shown("metal") && Shown("wood"));
+		Assert.False(Play.Shown("biscuit"));
+		Assert.True(Play.Shown("metal") && Play.Shown("wood"));
 		wood.rigidbody.velocity = Vector3.down * 5f;	// the host's physics: the block falls on the ground
 		Host.Collide(wood, GameObject.Find("Ground"));
 		Host.Frames(20);
-		Assert.False(Shown("wood"));
-		Assert.True(Shown("metal"));
+		Assert.False(Play.Shown("wood"));
+		Assert.True(Play.Shown("metal"));
 		Play.NoExceptions();
 	}
 
@@ -92,9 +78,9 @@ public class PiecesTests
 		GameObject trigger = GameObject.Find("pipeTrigger"), exit = GameObject.Find("pipeTriggerOut");
 		Host.Collide(ball.gameObject, trigger);
 		Host.Frame();
-		Assert.Null(FlyingBall());
+		Assert.Null(Play.FlyingBall());
 		Host.Frames(30);
-		Ball ejected = FlyingBall();
+		Ball ejected = Play.FlyingBall();
 		Assert.NotNull(ejected);
 		Assert.True(Vector3.Distance(exit.transform.position, ejected.transform.position) < 0.01f);
 		Assert.True(ejected.rigidbody.velocity.z > 1f);
@@ -102,7 +88,7 @@ public class PiecesTests
 		Host.Collide(ejected.gameObject, GameObject.Find("star"));
 		Host.Collide(ejected.gameObject, GameObject.Find("star"));
 		Host.Frame();
-		Assert.False(Shown("star"));
+		Assert.False(Play.Shown("star"));
 		Assert.Equal(1, ScoreManager.GetInstance().m_ShootedStars);
 		Assert.Equal(1f, InfoManager.GetInstance().GetAchievmentsManager().GetProgres(Achievments.bigEvent.COLLECTOR));
 		Assert.Equal(1f, InfoManager.GetInstance().GetAchievmentsManager().GetProgres(Achievments.bigEvent.STAR_COMMAND));
@@ -129,7 +115,7 @@ public class PiecesTests
 		Ball ball = ThrowAt(200f);
 		Host.Collide(ball.gameObject, GameObject.Find("ButtonOnOff"));
 		Assert.True(Joint("wheel").useMotor);
-		Assert.True(Shown("ButtonOn") && !Shown("Button_Off"));
+		Assert.True(Play.Shown("ButtonOn") && !Play.Shown("Button_Off"));
 
 		Host.Collide(ball.gameObject, GameObject.Find("gear1"));
 		Host.Collide(ball.gameObject, GameObject.Find("gear1"));
@@ -185,9 +171,9 @@ public class PiecesTests
 	{
 		Play.Reset();
 		Play.StartLevel(49);
-		Throw(300f, 60f, 90);
-		Throw(200f, 60f, 20);
-		Ball ball = FlyingBall();
+		Play.Throw(300f, 60f, 90);
+		Play.Throw(200f, 60f, 20);
+		Ball ball = Play.FlyingBall();
 		Assert.Equal(InfoManager.BallType.TYPE_ImpactBall, ball.m_BallType);
 		Vector3 p0 = ball.transform.position;
 		Host.Frames(4);
@@ -207,8 +193,8 @@ public class PiecesTests
 	{
 		Play.Reset();
 		Play.StartLevel(48);
-		Throw(200f, 60f, 20);
-		Ball bomb = FlyingBall();
+		Play.Throw(200f, 60f, 20);
+		Ball bomb = Play.FlyingBall();
 		Assert.Equal(InfoManager.BallType.TYPE_BombBall, bomb.m_BallType);
 		TapInFlight();
 		Assert.Equal("BombTag", bomb.tag);
@@ -219,8 +205,8 @@ public class PiecesTests
 		Assert.True(bomb == null);
 
 		Host.Frames(60);
-		Throw(200f, 60f, 20);
-		Ball puffer = FlyingBall();
+		Play.Throw(200f, 60f, 20);
+		Ball puffer = Play.FlyingBall();
 		Assert.Equal(InfoManager.BallType.TYPE_PufferBall, puffer.m_BallType);
 		float size = puffer.transform.GetChild(0).localScale.x;
 		TapInFlight();
@@ -242,10 +228,10 @@ public class PiecesTests
 		Assert.Equal(3, GUI_BallCounter.GetInstance().GetActiveBallCount());
 		Host.Collide(ball.gameObject, GameObject.Find("gift"));
 		Host.Frame();
-		Assert.False(Shown("gift"));
-		Assert.True(Shown("#Bonus_Jet"));
+		Assert.False(Play.Shown("gift"));
+		Assert.True(Play.Shown("#Bonus_Jet"));
 		Host.Frames(40);
-		Assert.False(Shown("#Bonus_Jet"));
+		Assert.False(Play.Shown("#Bonus_Jet"));
 		Assert.Equal(4, GUI_BallCounter.GetInstance().GetActiveBallCount());
 		Assert.Equal(InfoManager.BallType.TYPE_AutoBall, GUI_BallCounter.GetInstance().GetNextBallType());
 		Assert.Equal(InfoManager.BallType.TYPE_AutoBall, BuzzManager.GetInstance().m_Weapon);

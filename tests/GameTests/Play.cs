@@ -54,6 +54,21 @@ static class Play
 		Host.Frames(frames);
 	}
 
+	public static bool Shown(string name) { return GameObject.Find(name) != null; }
+
+	public static Vector2 BuzzOnScreen() { return Host.ScreenPointOf(GameObject.FindGameObjectWithTag("Player")).Value; }
+
+	// A drag from Buzz pulled down to y (x to the side), released; then the given frames.
+	public static void Throw(float x, float y, int frames)
+	{
+		Vector2 from = BuzzOnScreen();
+		Host.Drag(from, new Vector2(from.x + x, y));
+		Host.Frames(frames);
+	}
+
+	// The ball last thrown, while it flies.
+	public static Ball FlyingBall() { return UnityEngine.Object.FindObjectsOfType<Ball>().LastOrDefault(b => b.m_BallState == Ball.BallState.STATE_SHOT); }
+
 	public static void NoExceptions()
 	{
 		Assert.True(Host.Exceptions.Count == 0, string.Join("\n", Host.Exceptions));

@@ -11,8 +11,6 @@ public class SoundTests
 	static bool Loaded(string clip) { return Object.FindObjectsOfType<AudioSource>().Any(a => a.clip != null && a.clip.name == clip); }
 	static bool Playing(string clip) { return Object.FindObjectsOfType<AudioSource>().Any(a => a.clip != null && a.clip.name == clip && a.isPlaying); }
 	static string[] Voices() { return Object.FindObjectsOfType<AudioSource>().Select(a => a.clip.name).Where(n => n.Contains("Comment") || n.StartsWith("TS_Buzz_")).ToArray(); }
-	static bool Shown(string name) { return GameObject.Find(name) != null; }
-
 	// A save (music and sounds on, English) and more; level 1 started from the menu.
 	static void StartLevel1(params string[] more)
 	{
@@ -26,13 +24,13 @@ public class SoundTests
 	{
 		Vector2 from = Host.ScreenPointOf(GameObject.FindGameObjectWithTag("Player")).Value;
 		Host.Drag(from, new Vector2(from.x, 60f));
-		for (int i = 0; i < 120 && Shown("glass"); i++) Host.Frame();
+		for (int i = 0; i < 120 && Play.Shown("glass"); i++) Host.Frame();
 		Host.Collide(Object.FindObjectsOfType<Ball>().First(b => b.m_BallState == Ball.BallState.STATE_SHOT).gameObject, GameObject.Find("Ground"));
 		Host.Collide(GameObject.Find("alien"), GameObject.Find("Ground"));
 		Host.Frame();
 	}
 
-	static void WaitForTheRewardScreen() { for (int i = 0; i < 900 && !Shown("buttonNext_envelope"); i++) Host.Frame(); }
+	static void WaitForTheRewardScreen() { for (int i = 0; i < 900 && !Play.Shown("buttonNext_envelope"); i++) Host.Frame(); }
 
 	[Fact]
 	public void TheLevelPlaysItsEpisodeThemeTitleAndEffectsThenTheEndMusicByStarsAndCrickets()

@@ -5,8 +5,6 @@ using Xunit;
 // The story around the levels: episode titles and dialogue subtitles, tutorials and the intro cut-scene, Andy's room.
 public class StoryTests
 {
-	static bool Shown(string name) { return GameObject.Find(name) != null; }
-
 	static void TapAt(Vector2 at) { Host.Touch(at, TouchPhase.Began); Host.Frame(); Host.Touch(at, TouchPhase.Ended); Host.Frame(); }
 
 	static string Speaker()
@@ -27,10 +25,10 @@ public class StoryTests
 		Play.Reset();
 		Play.StartLevel(16, 0);
 		while (TouchManager.GetInstance().m_Environment != TouchManager.Environment.CUTSCENE) Host.Frame();
-		Assert.True(Shown("EpisodeTitle"));
+		Assert.True(Play.Shown("EpisodeTitle"));
 		if (tapTitle) TapAt(new Vector2(480f, 320f));
 		else Host.Frames(80);
-		Assert.False(Shown("EpisodeTitle"));
+		Assert.False(Play.Shown("EpisodeTitle"));
 		Assert.Equal(!tapTitle, Sounded(SfxManager.Sounds.TS_Episode2_1a));
 
 		Host.Frames(60);
@@ -56,14 +54,14 @@ public class StoryTests
 		Play.StartLevel(5, 0);
 		while (TouchManager.GetInstance().m_Environment != TouchManager.Environment.CUTSCENE) Host.Frame();
 		Assert.Equal(0.05f, Time.timeScale);
-		Assert.False(Shown("exit"));
+		Assert.False(Play.Shown("exit"));
 		Host.Frames(150);
-		Assert.True(Shown("METAL BLOCKS ARE TOUGH.") && Shown("HIT THEM HARD TO KNOCK THEM OVER!") && Shown("CONTINUE"));
+		Assert.True(Play.Shown("METAL BLOCKS ARE TOUGH.") && Play.Shown("HIT THEM HARD TO KNOCK THEM OVER!") && Play.Shown("CONTINUE"));
 		Assert.Equal(0.05f, Time.timeScale);
 
 		Assert.True(Host.Tap("exit"));
 		Host.Frames(60);
-		Assert.False(Shown("METAL BLOCKS ARE TOUGH.") || Shown("CONTINUE"));
+		Assert.False(Play.Shown("METAL BLOCKS ARE TOUGH.") || Play.Shown("CONTINUE"));
 		Assert.Equal(1f, Time.timeScale);
 		Assert.Equal(TouchManager.Environment.INGAME, TouchManager.GetInstance().m_Environment);
 		Vector2 buzz = Host.ScreenPointOf(GameObject.FindGameObjectWithTag("Player")).Value;
@@ -91,16 +89,16 @@ public class StoryTests
 
 		Vector2 buzz = Host.ScreenPointOf(GameObject.FindGameObjectWithTag("Player")).Value;
 		Host.Drag(buzz, new Vector2(buzz.x, 60f));
-		for (int i = 0; i < 120 && Shown("glass"); i++) Host.Frame();
+		for (int i = 0; i < 120 && Play.Shown("glass"); i++) Host.Frame();
 		Host.Collide(GameObject.Find("alien"), GameObject.Find("Ground"));
-		for (int i = 0; i < 900 && !Shown("buttonNext_envelope"); i++) Host.Frame();
+		for (int i = 0; i < 900 && !Play.Shown("buttonNext_envelope"); i++) Host.Frame();
 		Assert.Equal(new Vector3(0.3f, 0.25f, 0.3f), room.transform.localScale);
 		Assert.Equal(new Color(95f / 256f, 121f / 256f, 1f, 188f / 256f), floor.material.color);
 
 		Assert.Equal(0, Fireworks());
 		Assert.True(Host.Tap("buttonNext_envelope"));
 		Host.Frames(120);
-		Assert.True(Shown("confirm"));
+		Assert.True(Play.Shown("confirm"));
 		Assert.True(Fireworks() > 3);
 		Host.Tap("confirm");
 		Assert.True(Host.Tap("confirm"));
@@ -124,12 +122,12 @@ public class StoryTests
 		Host.LoadScene("level_intro");
 		Host.Frame();
 		Assert.Equal(TouchManager.Environment.CUTSCENE, TouchManager.GetInstance().m_Environment);
-		Assert.True(Shown("cutsceneA02_woodyflower") && !Shown("cutsceneA01_bookopen") && !Shown("cutsceneA04_jessiekidnapped"));
+		Assert.True(Play.Shown("cutsceneA02_woodyflower") && !Play.Shown("cutsceneA01_bookopen") && !Play.Shown("cutsceneA04_jessiekidnapped"));
 		Host.Frames(30);
-		Assert.False(Shown("_TutorialLetter"));
+		Assert.False(Play.Shown("_TutorialLetter"));
 		Host.Frames(60);
-		Assert.True(Shown("cutsceneA04_jessiekidnapped") && !Shown("cutsceneA02_woodyflower"));
-		Assert.True(Shown("_TutorialLetter"));
+		Assert.True(Play.Shown("cutsceneA04_jessiekidnapped") && !Play.Shown("cutsceneA02_woodyflower"));
+		Assert.True(Play.Shown("_TutorialLetter"));
 
 		Assert.True(Host.Tap("dismiss"));
 		Host.Frames(150);
