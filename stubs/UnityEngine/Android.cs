@@ -33,11 +33,6 @@ namespace UnityEngine
 		readonly Dictionary<string, object> m_Fields;
 		bool m_Disposed;
 
-		// A new Java object: the device makes none of any class here.
-		public AndroidJavaObject(string className, params object[] args)
-		{
-			throw new AndroidJavaException("java.lang.ClassNotFoundException: " + className + " (no such constructor on this device)");
-		}
 		internal AndroidJavaObject(string className, Dictionary<string, object> fields)
 		{
 			Live(className);

@@ -64,14 +64,11 @@ namespace UnityEngine
 		public float length { get { return m_Clip.length; } }
 		public float speed { get; set; }
 		public float time { get; set; }
-		public float normalizedTime { get { return length > 0f ? time / length : 0f; } set { time = value * length; } }
 		public WrapMode wrapMode { get; set; }
 		public float weight { get; set; }
 		public int layer { get; set; }
 		// Playing: setting it true plays the state, false stops it where it is.
 		public bool enabled { get { return m_Enabled; } set { m_Enabled = value; if (value && weight == 0f) weight = 1f; m_FadeRate = 0f; } }
-		// Nothing is posed: the mixing transforms change nothing here.
-		public void AddMixingTransform(Transform mix) { }
 		public void AddMixingTransform(Transform mix, bool recursive) { }
 	}
 
@@ -127,7 +124,6 @@ namespace UnityEngine
 			return true;
 		}
 
-		public void CrossFade(string name) { CrossFade(name, 0.3f, PlayMode.StopSameLayer); }
 		public void CrossFade(string name, float fadeLength) { CrossFade(name, fadeLength, PlayMode.StopSameLayer); }
 		public void CrossFade(string name, float fadeLength, PlayMode mode)
 		{
@@ -136,9 +132,7 @@ namespace UnityEngine
 			Fade(state, fadeLength, mode);
 		}
 
-		public AnimationState CrossFadeQueued(string name) { return CrossFadeQueued(name, 0.3f, QueueMode.CompleteOthers, PlayMode.StopSameLayer); }
 		public AnimationState CrossFadeQueued(string name, float fadeLength) { return CrossFadeQueued(name, fadeLength, QueueMode.CompleteOthers, PlayMode.StopSameLayer); }
-		public AnimationState CrossFadeQueued(string name, float fadeLength, QueueMode queue) { return CrossFadeQueued(name, fadeLength, queue, PlayMode.StopSameLayer); }
 		public AnimationState CrossFadeQueued(string name, float fadeLength, QueueMode queue, PlayMode mode)
 		{
 			AnimationState state = State(name);

@@ -40,9 +40,6 @@ namespace UnityEngine
         }
 
         public float fov { get { return fieldOfView; } set { fieldOfView = value; } }
-        public float near { get { return nearClipPlane; } set { nearClipPlane = value; } }
-        public float far { get { return farClipPlane; } set { farClipPlane = value; } }
-        public bool isOrthoGraphic { get { return orthographic; } set { orthographic = value; } }
 
         public float aspect
         {
@@ -54,8 +51,6 @@ namespace UnityEngine
             }
             set { m_Aspect = value; }
         }
-
-        public void ResetAspect() { m_Aspect = -1f; }
 
         public Rect pixelRect
         {
@@ -71,9 +66,6 @@ namespace UnityEngine
                                 w > 0f ? value.width / w : 0f, h > 0f ? value.height / h : 0f);
             }
         }
-
-        public float pixelWidth { get { return pixelRect.width; } }
-        public float pixelHeight { get { return pixelRect.height; } }
 
         // Settings, transform pose and layer of the other camera.
         public void CopyFrom(Camera other)

@@ -18,7 +18,6 @@ namespace UnityEngine
         public float staticFriction = 0.6f;
 
         public PhysicMaterial() { }
-        public PhysicMaterial(string name) { this.name = name; }
     }
 
     // Base of the collider shapes. A plain Collider has no shape: rays never hit it.
@@ -45,16 +44,6 @@ namespace UnityEngine
 
         // World-space axis-aligned bounds of the shape.
         public virtual Bounds bounds { get { return new Bounds(transform.position, Vector3.zero); } }
-
-        public bool Raycast(Ray ray, out RaycastHit hitInfo, float distance)
-        {
-            hitInfo = new RaycastHit();
-            float t; Vector3 n;
-            Vector3 d = ray.direction;
-            if (d.sqrMagnitude < 1e-12f || !Intersect(ray.origin, d.normalized, out t, out n) || t > distance) return false;
-            hitInfo = new RaycastHit(ray.origin + d.normalized * t, n, t, this);
-            return true;
-        }
 
         // Nearest entry of the ray (unit direction) into the shape; a ray starting inside misses.
         internal virtual bool Intersect(Vector3 origin, Vector3 dir, out float t, out Vector3 normal)
@@ -270,27 +259,14 @@ namespace UnityEngine
             }
         }
 
-        public void AddForce(Vector3 force) { AddForce(force, ForceMode.Force); }
         public void AddForce(Vector3 force, ForceMode mode)
         {
             if (isKinematic) return;
             velocity += Change(force, mode, mass);
             m_Sleeping = false;
         }
-        public void AddForce(float x, float y, float z) { AddForce(new Vector3(x, y, z), ForceMode.Force); }
-        public void AddForce(float x, float y, float z, ForceMode mode) { AddForce(new Vector3(x, y, z), mode); }
-
-        // The inertia is taken as the mass (no shapes are simulated).
-        public void AddTorque(Vector3 torque) { AddTorque(torque, ForceMode.Force); }
-        public void AddTorque(Vector3 torque, ForceMode mode)
-        {
-            if (isKinematic || freezeRotation) return;
-            angularVelocity += Change(torque, mode, mass);
-            m_Sleeping = false;
-        }
 
         public void Sleep() { m_Sleeping = true; }
-        public void WakeUp() { m_Sleeping = false; }
         public bool IsSleeping() { return m_Sleeping; }
     }
 
@@ -335,34 +311,18 @@ namespace UnityEngine
         public ConstantForce() { }
     }
 
-    public struct ContactPoint
-    {
-        internal Vector3 m_Point, m_Normal;
-        internal Collider m_This, m_Other;
-
-        public Vector3 point { get { return m_Point; } }
-        public Vector3 normal { get { return m_Normal; } }
-        public Collider thisCollider { get { return m_This; } }
-        public Collider otherCollider { get { return m_Other; } }
-    }
-
     // What one object is told about the other one in OnCollisionEnter.
     public class Collision
     {
         internal GameObject m_GameObject;
         internal Collider m_Collider;
-        internal Rigidbody m_Rigidbody;
         internal Vector3 m_RelativeVelocity;
-        internal ContactPoint[] m_Contacts = new ContactPoint[0];
 
         public Collision() { }
 
         public GameObject gameObject { get { return m_GameObject; } }
         public Collider collider { get { return m_Collider; } }
-        public Rigidbody rigidbody { get { return m_Rigidbody; } }
-        public Transform transform { get { return m_GameObject != null ? m_GameObject.transform : null; } }
         public Vector3 relativeVelocity { get { return m_RelativeVelocity; } }
-        public ContactPoint[] contacts { get { return m_Contacts; } }
     }
 
     public struct RaycastHit
@@ -377,20 +337,14 @@ namespace UnityEngine
         }
 
         public Vector3 point { get { return m_Point; } set { m_Point = value; } }
-        public Vector3 normal { get { return m_Normal; } set { m_Normal = value; } }
         public float distance { get { return m_Distance; } set { m_Distance = value; } }
         public Collider collider { get { return m_Collider; } }
-        public Transform transform { get { return m_Collider != null ? m_Collider.transform : null; } }
-        public Rigidbody rigidbody { get { return m_Collider != null ? m_Collider.attachedRigidbody : null; } }
     }
 
     public struct LayerMask
     {
         int m_Mask;
 
-        public int value { get { return m_Mask; } set { m_Mask = value; } }
-
-        public static implicit operator int(LayerMask mask) { return mask.m_Mask; }
         public static implicit operator LayerMask(int intVal) { LayerMask m = new LayerMask(); m.m_Mask = intVal; return m; }
 
         // Unity's built-in layers, then the layers that the game names, in a fixed order;
@@ -419,11 +373,6 @@ namespace UnityEngine
                 return -1;  // all 32 layers taken
             }
         }
-
-        public static string LayerToName(int layer)
-        {
-            lock (s_Names) return layer >= 0 && layer < 32 ? (s_Names[layer] ?? "") : "";
-        }
     }
 
     public static class Physics
@@ -445,11 +394,6 @@ namespace UnityEngine
 
         // --- Ray casts -------------------------------------------------------------------------
 
-        public static bool Raycast(Vector3 origin, Vector3 direction) { RaycastHit h; return Raycast(origin, direction, out h, Mathf.Infinity, DefaultRaycastLayers); }
-        public static bool Raycast(Vector3 origin, Vector3 direction, float distance) { RaycastHit h; return Raycast(origin, direction, out h, distance, DefaultRaycastLayers); }
-        public static bool Raycast(Vector3 origin, Vector3 direction, float distance, int layerMask) { RaycastHit h; return Raycast(origin, direction, out h, distance, layerMask); }
-        public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo) { return Raycast(origin, direction, out hitInfo, Mathf.Infinity, DefaultRaycastLayers); }
-        public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float distance) { return Raycast(origin, direction, out hitInfo, distance, DefaultRaycastLayers); }
         public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float distance, int layerMask)
         {
             RaycastHit[] hits = Cast(origin, direction, distance, layerMask, true);
@@ -457,19 +401,10 @@ namespace UnityEngine
             return hits.Length > 0;
         }
 
-        public static bool Raycast(Ray ray) { RaycastHit h; return Raycast(ray.origin, ray.direction, out h, Mathf.Infinity, DefaultRaycastLayers); }
-        public static bool Raycast(Ray ray, float distance) { RaycastHit h; return Raycast(ray.origin, ray.direction, out h, distance, DefaultRaycastLayers); }
-        public static bool Raycast(Ray ray, float distance, int layerMask) { RaycastHit h; return Raycast(ray.origin, ray.direction, out h, distance, layerMask); }
         public static bool Raycast(Ray ray, out RaycastHit hitInfo) { return Raycast(ray.origin, ray.direction, out hitInfo, Mathf.Infinity, DefaultRaycastLayers); }
-        public static bool Raycast(Ray ray, out RaycastHit hitInfo, float distance) { return Raycast(ray.origin, ray.direction, out hitInfo, distance, DefaultRaycastLayers); }
         public static bool Raycast(Ray ray, out RaycastHit hitInfo, float distance, int layerMask) { return Raycast(ray.origin, ray.direction, out hitInfo, distance, layerMask); }
 
         public static RaycastHit[] RaycastAll(Ray ray) { return Cast(ray.origin, ray.direction, Mathf.Infinity, DefaultRaycastLayers, false); }
-        public static RaycastHit[] RaycastAll(Ray ray, float distance) { return Cast(ray.origin, ray.direction, distance, DefaultRaycastLayers, false); }
-        public static RaycastHit[] RaycastAll(Ray ray, float distance, int layerMask) { return Cast(ray.origin, ray.direction, distance, layerMask, false); }
-        public static RaycastHit[] RaycastAll(Vector3 origin, Vector3 direction) { return Cast(origin, direction, Mathf.Infinity, DefaultRaycastLayers, false); }
-        public static RaycastHit[] RaycastAll(Vector3 origin, Vector3 direction, float distance) { return Cast(origin, direction, distance, DefaultRaycastLayers, false); }
-        public static RaycastHit[] RaycastAll(Vector3 origin, Vector3 direction, float distance, int layerMask) { return Cast(origin, direction, distance, layerMask, false); }
 
         // All hits along the ray, nearest first (only the nearest when nearestOnly).
         static RaycastHit[] Cast(Vector3 origin, Vector3 direction, float distance, int layerMask, bool nearestOnly)
@@ -531,30 +466,16 @@ namespace UnityEngine
             return rbs.Length > 0 ? rbs[0] : null;
         }
 
-        static Vector3 CentreOf(GameObject go, Collider c)
-        {
-            return c != null ? c.bounds.center : go.transform.position;
-        }
-
-        // What `self` is told about `other`: relativeVelocity = other's velocity - self's velocity;
-        // one contact midway between the two, its normal pointing from other towards self.
+        // What `self` is told about `other`: relativeVelocity = other's velocity - self's velocity.
         static Collision Describe(GameObject self, Collider selfCol, GameObject other, Collider otherCol)
         {
             Rigidbody selfRb = BodyOf(self, selfCol), otherRb = BodyOf(other, otherCol);
             Vector3 vs = selfRb != null ? selfRb.velocity : Vector3.zero;
             Vector3 vo = otherRb != null ? otherRb.velocity : Vector3.zero;
-            Vector3 ps = CentreOf(self, selfCol), po = CentreOf(other, otherCol);
-            ContactPoint cp = new ContactPoint();
-            cp.m_Point = (ps + po) * 0.5f;
-            cp.m_Normal = (ps - po).sqrMagnitude > 1e-12f ? (ps - po).normalized : Vector3.up;
-            cp.m_This = selfCol;
-            cp.m_Other = otherCol;
             Collision col = new Collision();
             col.m_GameObject = other;
             col.m_Collider = otherCol;
-            col.m_Rigidbody = otherRb;
             col.m_RelativeVelocity = vo - vs;
-            col.m_Contacts = new ContactPoint[] { cp };
             return col;
         }
     }

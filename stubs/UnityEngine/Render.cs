@@ -72,11 +72,6 @@ namespace UnityEngine
 			}
 		}
 
-		public Material sharedMaterial
-		{
-			get { Material[] slots = Slots(); return slots.Length == 0 ? null : slots[0]; }
-			set { SetFirst(value); }
-		}
 		public Material[] sharedMaterials
 		{
 			get { return (Material[])Slots().Clone(); }
