@@ -9,7 +9,6 @@ public class TextTests
 		Play.Reset();
 		Host.LoadScene("LevelSelection");
 		Host.Frame();
-		TextsFile.GetInstance().Init();
 		string text = TextsFile.GetText(StringConst.STR_KEY.HINT_RANDOM_1);
 		Assert.Contains(" ", text);
 
