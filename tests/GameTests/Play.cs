@@ -38,14 +38,20 @@ static class Play
 		Host.SetDevice("com.cytera.buzz", InfoManager.APP_VERSION, 1);
 	}
 
-	// A level started from the menu as a player does: the intro dismissed, all unlocked by the menu logo's cheat
-	// (past level 1), a swipe to its episode's page, a tap on the page (the screen's centre), a tap on its castle.
-	public static void StartLevel(int level, int frames = 150)
+	// The menu scene booted and its intro dismissed by a tap.
+	public static void Menu()
 	{
 		Host.LoadScene("LevelSelection");
 		Host.Frames(3);
 		Host.Tap("intro_logo_button");
 		Host.Frames(2);
+	}
+
+	// A level started from the menu as a player does: the intro dismissed, all unlocked by the menu logo's cheat
+	// (past level 1), a swipe to its episode's page, a tap on the page (the screen's centre), a tap on its castle.
+	public static void StartLevel(int level, int frames = 150)
+	{
+		Menu();
 		if (level > 1) Host.Tap("gui_menu_logo");
 		for (int e = 0; e < (level - 1) / 15; e++) { Host.Drag(new Vector2(800f, 320f), new Vector2(200f, 320f)); Host.Frames(30); }
 		Host.Touch(new Vector2(480f, 320f), TouchPhase.Began); Host.Frame();

@@ -11,10 +11,7 @@ public class PopupTests
 	static void Menu(params string[] more)
 	{
 		File.WriteAllLines(Host.PrefsPath, new[] { "rms_version=650", "episode=1", "exp=4", "opts=3", "level_connectedbuildings=" + (1 | 3 << 1 | 12000 << 4) }.Concat(more));
-		Host.LoadScene("LevelSelection");
-		Host.Frames(3);
-		Host.Tap("intro_logo_button");
-		Host.Frames(2);
+		Play.Menu();
 	}
 
 	static PopupManager.PopupWindow Window { get { return PopupManager.GetInstance().m_CurrentWindow; } }

@@ -116,9 +116,7 @@ public class StoryTests
 	public void TheIntroCutscenePlaysItsScenesShowsTheLetterAndATapMovesOnToLevel1()
 	{
 		Play.Reset();
-		Host.LoadScene("LevelSelection");
-		Host.Frames(3);
-		Host.Tap("intro_logo_button");
+		Play.Menu();
 		Host.LoadScene("level_intro");
 		Host.Frame();
 		Assert.Equal(TouchManager.Environment.CUTSCENE, TouchManager.GetInstance().m_Environment);
