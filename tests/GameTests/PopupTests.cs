@@ -38,6 +38,7 @@ public class PopupTests
 		{
 			Host.Tap("language");
 			Assert.Equal((TextsFile.lang)(i % 9), TextsFile.GetCurrentLang());
+			if (i == 1) Assert.Equal("OPTIONEN", GameObject.Find("gui_popup_options").transform.Find("gui_bar_episodename").GetChild(0).name);	// German
 		}
 		Assert.Equal("OPTIONS", GameObject.Find("gui_popup_options").transform.Find("gui_bar_episodename").GetChild(0).name);
 		Assert.Contains("opts=3", File.ReadAllLines(Host.PrefsPath));
