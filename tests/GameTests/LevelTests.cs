@@ -147,6 +147,29 @@ public class LevelTests
 		Play.NoExceptions();
 	}
 
+	// Level 12 (level_12bombintroduction; levels 1 and 2 don't let Buzz run): a touch held on a run arrow runs Buzz around
+	// the world centre, lifting it stops him, and the Runner achievement counts the run.
+	[Fact]
+	public void ATouchHeldOnARunArrowRunsBuzzAroundTheTowersLiftingItStopsHim()
+	{
+		Play.Reset();
+		Play.StartLevel(12, 300);
+		BuzzManager buzz = BuzzManager.GetInstance();
+		Vector2 arrow = Host.ScreenPointOf(GameObject.Find("gui_arrow_left")).Value;
+		Host.Touch(arrow, TouchPhase.Began); Host.Frame();
+		for (int i = 0; i < 30; i++) { Host.Touch(arrow + Vector2.up * i, TouchPhase.Moved); Host.Frame(); }
+		Assert.Equal(BuzzManager.State.RUNNING, buzz.m_State);
+		Vector3 ran = buzz.transform.position;
+		Assert.True(ran.x < -0.5f);
+		Assert.Equal(6f, new Vector3(ran.x, 0f, ran.z).magnitude, 2);
+
+		Host.Touch(arrow, TouchPhase.Ended); Host.Frames(10);
+		Assert.Equal(BuzzManager.State.IDLE, buzz.m_State);
+		Assert.Equal(ran, buzz.transform.position);
+		Assert.True(InfoManager.GetInstance().GetAchievmentsManager().GetProgres(Achievments.bigEvent.RUNNER) > 0f);
+		Play.NoExceptions();
+	}
+
 	[Fact]
 	public void NoBallsLeftWithTheAlienAliveFailsAndRetryLoadsTheLevelAgain()
 	{
