@@ -147,6 +147,30 @@ public class LevelTests
 		Play.NoExceptions();
 	}
 
+	// Mid-level, the GUI camera's retry button restarts the level with all its balls (Foul Ball and Never Give Up count
+	// it) and its menu button goes back to the menu.
+	[Fact]
+	public void TheLevelsRetryButtonRestartsItAndItsMenuButtonGoesToTheMenu()
+	{
+		Play.Reset();
+		Play.StartLevel(1);
+		Play.Throw(0f, 60f, 100);
+		Assert.Equal(4, GUI_BallCounter.GetInstance().GetActiveBallCount());
+		Assert.True(Host.Tap("gui_retry"));
+		Host.Frames(200);
+		Assert.Equal("level_connectedbuildings", Application.loadedLevelName);
+		Assert.Equal(5, GUI_BallCounter.GetInstance().GetActiveBallCount());
+		Achievments ach = InfoManager.GetInstance().GetAchievmentsManager();
+		Assert.Equal(1f, ach.GetProgres(Achievments.bigEvent.FOUL_BALL));
+		Assert.Equal(1f, ach.GetProgres(Achievments.bigEvent.TRIER));
+
+		Assert.True(Host.Tap("gui_menu"));
+		Host.Frames(200);
+		Assert.Equal("LevelSelection", Application.loadedLevelName);
+		Assert.Equal(TouchManager.Environment.LEVEL_SELECTION, TouchManager.GetInstance().m_Environment);
+		Play.NoExceptions();
+	}
+
 	// Level 12 (level_12bombintroduction; levels 1 and 2 don't let Buzz run): a touch held on a run arrow runs Buzz around
 	// the world centre, lifting it stops him, and the Runner achievement counts the run.
 	[Fact]
