@@ -56,11 +56,11 @@ public class TextManager : MonoBehaviour
 
 	// Per skin (TextSkin order): glyph material and glyph size (advance = height)
 	private static readonly string[] SKIN_MATERIALS = { "gui_alphabet", "gui_alphabetWhite", "gui_alphabetBlue", "gui_alphabetYellow", "gui_alphabetAlphaBig", "gui_alphabetHandMade" };
-	private static readonly float[] SKIN_SIZES = { 1f, 1f, 1f, 1f, 2f, 1f };
+	private static readonly float[] SKIN_SIZES = { 0.1f, 0.1f, 0.1f, 0.1f, 0.2f, 0.1f };
 	private const string MATERIALS_PATH = "Prefabs/Game_Logic/Materials/";
 
 	private const string SPEAKER_PREFIX = "C_Dialog";
-	private const float SUBTITLE_SCALE = 0.35f;
+	private const float SUBTITLE_SCALE = 3.5f;
 
 	// Singleton
 	private static TextManager m_Singleton = null;
@@ -311,7 +311,7 @@ public class TextManager : MonoBehaviour
 		GameObject l_Line = GetWord(TextsFile.GetText(l_Next.m_Text), TextSkin.F_White, Align.ALeft);
 		l_Line.name = "text";
 		l_Line.transform.parent = m_Subtitle.transform;
-		l_Line.transform.localPosition = Vector3.down * 1.5f;
+		l_Line.transform.localPosition = Vector3.down * 0.15f;
 
 		m_Subtitle.transform.localScale = Vector3.one * SUBTITLE_SCALE;
 
