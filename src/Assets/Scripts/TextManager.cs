@@ -54,7 +54,7 @@ public class TextManager : MonoBehaviour
 		}
 	}
 
-	// Per skin (TextSkin order): glyph material and glyph size (advance = height)
+	// Per skin (TextSkin order): glyph material and glyph size in world units at scale 1 (advance = height)
 	private static readonly string[] SKIN_MATERIALS = { "gui_alphabet", "gui_alphabetWhite", "gui_alphabetBlue", "gui_alphabetYellow", "gui_alphabetAlphaBig", "gui_alphabetHandMade" };
 	private static readonly float[] SKIN_SIZES = { 0.1f, 0.1f, 0.1f, 0.1f, 0.2f, 0.1f };
 	private const string MATERIALS_PATH = "Prefabs/Game_Logic/Materials/";
