@@ -74,9 +74,7 @@ public class TextTests
 			for (int j = i + 1; j < hud.Length; j++)
 				Assert.False(hud[i][0] < hud[j][1] && hud[j][0] < hud[i][1] && hud[i][2] < hud[j][3] && hud[j][2] < hud[i][3], i + " covers " + j);
 
-		Host.LoadScene("LevelSelection");
-		Host.Frames(3);
-		Host.Tap("intro_logo_button");
+		Play.Menu();
 		Host.Tap("menuOptions");
 		Host.Tap("unlockAll");
 		Assert.True(Host.Tap("unlockAll"));
