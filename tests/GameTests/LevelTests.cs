@@ -133,6 +133,24 @@ public class LevelTests
 		Play.NoExceptions();
 	}
 
+	// The reward's tally chains effects on its icons (GUI_Effects): one queued after the last has ended runs once, in
+	// its turn.
+	[Fact]
+	public void AnEffectQueuedAfterTheLastHasEndedRunsInItsTurn()
+	{
+		Play.Reset();
+		Transform icon = new GameObject("icon").transform;
+		GUI_Effects.AddDelay(icon, 0.1f);
+		Host.Frames(10);
+		GUI_Effects.AddDelay(icon, 0.1f);
+		GUI_Effects.AddFlyHideEfect(icon);
+		Host.Frames(3);
+		Assert.True(icon.gameObject.active);
+		Host.Frames(10);
+		Assert.False(icon.gameObject.active);
+		Play.NoExceptions();
+	}
+
 	[Fact]
 	public void NextOnTheRewardScreenLoadsTheNextLevel()
 	{

@@ -42,6 +42,27 @@ public class MenuTests
 		Play.NoExceptions();
 	}
 
+	// A save of another version is deleted at boot: its progress doesn't come back with the next boot.
+	[Fact]
+	public void ASaveOfAnotherVersionIsDeletedAndItsProgressStaysGone()
+	{
+		Play.Reset();
+		string save = Host.PrefsPath;
+		File.WriteAllLines(save, new[] { "rms_version=649", "episode=1", "exp=4", "opts=3", "level_connectedbuildings=" + (1 | 3 << 1 | 12000 << 4) });
+		Host.LoadScene("LevelSelection");
+		Host.Frames(3);
+		Assert.Equal(0, InfoManager.GetInstance().GetTopStarScore(0));
+		Host.Quit();
+
+		Play.Reset();
+		Host.PrefsPath = save;
+		Host.LoadScene("LevelSelection");
+		Host.Frames(3);
+		Assert.Equal(0, InfoManager.GetInstance().GetTopStarScore(0));
+		Assert.Equal(0, InfoManager.GetInstance().GetHighScore("level_connectedbuildings"));
+		Play.NoExceptions();
+	}
+
 	[Fact]
 	public void SwipesMoveBetweenEpisodePagesAndTheComingSoonPageShowsItsPopup()
 	{

@@ -58,6 +58,20 @@ public class PopupTests
 		Play.NoExceptions();
 	}
 
+	// A popup asked for with a delay, as the popup manager is first made, shows when its delay is over.
+	[Fact]
+	public void ADelayedPopupShowsWhenItsDelayIsOver()
+	{
+		Play.Reset();
+		Menu();
+		PopupManager.GetInstance().CreateOkPopup(StringConst.STR_KEY.UNDER_CONSTRUCTION, string.Empty, 1f);
+		Host.Frames(30);
+		Assert.Equal(PopupManager.PopupWindow.NO_WINDOW, Window);
+		Host.Frames(40);
+		Assert.Equal(PopupManager.PopupWindow.OK_POPUP, Window);
+		Play.NoExceptions();
+	}
+
 	[Fact]
 	public void CreditsShowTheDeviceVersionAndTheirLinksOpenTheAddressesShown()
 	{

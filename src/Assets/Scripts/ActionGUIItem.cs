@@ -20,7 +20,7 @@ public class ActionGUIItem : MonoBehaviour {
 
 	private Vector3 m_BuzzRealOffset;
 
-	private float m_InterpolationTimeStamp = Time.time;
+	private float m_InterpolationTimeStamp;
 
 	private bool m_InitPositionDirty = true;
 
@@ -48,7 +48,7 @@ public class ActionGUIItem : MonoBehaviour {
 
 	// Use this for initialization
 	void Start () {
-	
+		m_InterpolationTimeStamp = Time.time;
 	}
 
 	void ApplyRunningVector( float vector ){
@@ -70,7 +70,7 @@ public class ActionGUIItem : MonoBehaviour {
 		float m_RuningVector = BuzzManager.GetInstance().GetRunningSpeed();
 		ApplyRunningVector( m_RuningVector );
 
-		m_TargetScale = m_BasicScale * 0.95f;
+		m_TargetScale = m_Selected && m_SelectedEffectTrigged ? Vector3.zero : m_BasicScale * 0.95f;
 
 		m_BuzzActualOffset = (m_BuzzOffset + (!m_Selected ? (!m_Visible ? m_BuzzHiddenOffset : (Vector3.zero)) : m_BuzzSelectedOffset ));
 		if( m_Parent ){

@@ -133,6 +133,7 @@ public class GUI_Effects : MonoBehaviour
 		}
 		else if(l_EndTask)
 		{
+			m_TaskList.RemoveAt(0);
 			m_End = true;
 		}		
 	}

@@ -29,12 +29,15 @@ public class GUI_Letter : MonoBehaviour {
 	// Update is called once per frame
 	void Update ()
     {
-		transform.position = 
-		CameraManager.GetInstance().camera.transform.position +
-		CameraManager.GetInstance().camera.transform.forward * 0.5f +
-		CameraManager.GetInstance().camera.transform.right * transform.GetChild(0).GetChild(0).renderer.bounds.extents.x * 1.1f;
-		
-		transform.rotation = CameraManager.GetInstance().camera.transform.rotation * Quaternion.AngleAxis(180f, Vector3.up);
+		if(m_Progress != Progress.P_GUIStage)
+		{
+			transform.position = 
+			CameraManager.GetInstance().camera.transform.position +
+			CameraManager.GetInstance().camera.transform.forward * 0.5f +
+			CameraManager.GetInstance().camera.transform.right * transform.GetChild(0).GetChild(0).renderer.bounds.extents.x * 1.1f;
+			
+			transform.rotation = CameraManager.GetInstance().camera.transform.rotation * Quaternion.AngleAxis(180f, Vector3.up);
+		}
 
 		if(m_Progress == Progress.P_Initialized && InfoManager.GetInstance().GetOrthoCam() != null)
 		{

@@ -60,9 +60,9 @@ public class GUI_Window : MonoBehaviour
 		{
 			m_Iniatialized = true;
 			GameObject l_dismissButton = new GameObject();
+			l_dismissButton.transform.parent = gameObject.transform;
 			l_dismissButton.transform.localScale = new Vector3(m_SizeX * 0.8f, m_SizeY, 0.1f);
 			l_dismissButton.transform.localPosition = Vector3.one * 0.5f;
-			l_dismissButton.transform.parent = gameObject.transform;
 			l_dismissButton.AddComponent<BoxCollider>();
 			l_dismissButton.layer = LayerMask.NameToLayer("GUI");
 			l_dismissButton.GetComponent<BoxCollider>().name = "dismiss";

@@ -475,10 +475,10 @@ public class InfoManager : MonoBehaviour
             if (m_ScoreList[m_HashList[i]].m_IsUnlocked)
                 continue;
             else
-                return i - 2;
+                return i - 1;
         }
 
-        return i;
+        return i - 1;
 
     }
 
@@ -942,7 +942,7 @@ public class InfoManager : MonoBehaviour
 
     private void FireworksDeploy()
     {
-        GameObject go = (GameObject)GameObject.Instantiate(m_FireworksTemplate[Random.Range(0, 3)]);
+        GameObject go = (GameObject)GameObject.Instantiate(m_FireworksTemplate[Random.Range(0, m_FireworksTemplate.Length)]);
         go.layer = LayerMask.NameToLayer("GUI");
         go.transform.position = new Vector3(
             (m_FireworkType != FireworksType.REWARD ? Random.value * 2 : Random.value) * GetOrthoCam().orthographicSize * GetOrthoCam().aspect - GetOrthoCam().orthographicSize * GetOrthoCam().aspect,
@@ -1115,9 +1115,9 @@ public class InfoManager : MonoBehaviour
     //------------------------------------------------------------------------------
     //------------------------------------------------------------------------------
 
-    public float GetSystemTimeSec()
+    public double GetSystemTimeSec()
     {
-        return ((System.DateTime.Now.ToFileTime() - SYSTEM_TIME_DEVELOP_TIME) / SYSTEM_TIME_TO_SECCOND);
+        return ((System.DateTime.Now.ToFileTime() - SYSTEM_TIME_DEVELOP_TIME) / (double)SYSTEM_TIME_TO_SECCOND);
     }
 
     public void UnlockEpisodeWithPopup(int id, float delay)
@@ -1155,7 +1155,7 @@ public class InfoManager : MonoBehaviour
             else
                 UnlockEpisodeWithPopup(3, delay);
 
-            return 2;
+            return 3;
         }
         return -1;
     }
@@ -1299,6 +1299,7 @@ public class InfoManager : MonoBehaviour
         int rmsVersion = PlayerSave.GetInt("rms_version");
         if (rmsVersion != RMS_VERSION)
         {
+            PlayerPrefs.DeleteAll();
             InitDefaultValues(true);
             Debug.Log(" DELETE RMS TO VER: " + RMS_VERSION);
             return;

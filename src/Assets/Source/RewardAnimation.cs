@@ -339,7 +339,7 @@ public class RewardAnimation : MonoBehaviour
         }
 
         int hintListSize = hintList.Count;
-        int randomIndex = (int)(Random.value * hintListSize);
+        int randomIndex = Random.Range(0, hintListSize);
         StringConst.STR_KEY result = hintList[randomIndex];
 
         if (it_is_later_used)

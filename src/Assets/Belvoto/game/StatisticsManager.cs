@@ -22,6 +22,7 @@ public class StatisticsManager : MonoBehaviour
 			return;
 
 		DontDestroyOnLoad(gameObject);
+		m_Initialized = true;
 	}
 	
 	void Start ()

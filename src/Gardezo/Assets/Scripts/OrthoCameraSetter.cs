@@ -703,12 +703,12 @@ public class Achievments : UnityEngine.MonoBehaviour
             p.y -= movement * k;
 
 
-            float inertia   = movement * k;
+            float inertia   = 0.0f;
 
             for (int i = m_ScreenShiftArray.Length - 1; i > 0; i--)
             {
-                inertia += m_ScreenShiftArray[i];
                 m_ScreenShiftArray[i] = m_ScreenShiftArray[i - 1];
+                inertia += m_ScreenShiftArray[i];
             }
             m_ScreenShiftArray[0] = movement * k;
 

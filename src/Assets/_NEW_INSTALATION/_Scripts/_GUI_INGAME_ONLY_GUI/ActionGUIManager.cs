@@ -244,7 +244,7 @@ public class ActionGUIManager : MonoBehaviour {
       float dist = (g.transform.position - aTouchPoint).magnitude;
       
       ActionGUIItem item = g.GetComponent<ActionGUIItem>();
-      if ( (item.m_Visible && !item.m_Selected && dist < 2.0f && n == -1 ) || dist < nearest_dist )
+      if ( item.m_Visible && !item.m_Selected && dist < 2.0f && ( n == -1 || dist < nearest_dist ) )
       {
         n = item.m_Index;
         nearest_dist = dist;
@@ -330,6 +330,7 @@ public class ActionGUIManager : MonoBehaviour {
   public void UpdateTouchDelta(Vector3 touchPos)
   {
     Vector3 aTouchPoint = camera.ScreenToWorldPoint( touchPos );
+    aTouchPoint.z = m_CancelIconPosition.z;
     
     m_CancelTouchMagnitude = (m_CancelIconPosition - aTouchPoint).magnitude;
   }

@@ -635,7 +635,9 @@ public class SfxManager : MonoBehaviour {
 	public void RemoveFromHandlingList ( Sounds _sound, bool _stop = true ) {
 		int _index = IsInHandlingList ( _sound );
 		if (  _index >= 0 ) {
-			Stop ( _sound );
+			if ( _stop ) {
+				Stop ( _sound );
+			}
 			m_SfxHandlingList.RemoveAt ( _index );
 		}
 	}

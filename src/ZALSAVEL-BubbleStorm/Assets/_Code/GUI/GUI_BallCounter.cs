@@ -182,12 +182,12 @@ public class GUI_BallCounter : MonoBehaviour
 
 			int ballsInLevel = InfoManager.GetInstance().GetBallCount(Application.loadedLevelName, 1);
 			m_AllUsableBalls = 0;
+			m_BallList = new List<Ammo>();
+			m_BallList.Clear();
+			m_BallBgList = new List<GameObject>();
+			m_BallBgList.Clear();
             if (ballsInLevel > 0)
 			{
-				m_BallList = new List<Ammo>();
-				m_BallList.Clear();
-				m_BallBgList = new List<GameObject>();
-				m_BallBgList.Clear();
 				m_AllUsableBalls = ballsInLevel;
                 for (int i = 0; i < m_AllUsableBalls; i++)
 				{
@@ -253,12 +253,12 @@ public class GUI_BallCounter : MonoBehaviour
 		if ((m_ActiveBallsCnt <= 0) || (m_AllUsableBalls <= 0))
 			return;
 		
-		for (int _curBg = m_BallBgList.Count - 1; _curBg > 0; _curBg--)
+		for (int _curBg = m_BallBgList.Count - 1; _curBg >= 0; _curBg--)
 		{
 			m_BallBgList[_curBg].transform.localScale = Vector3.one * SMALL_BALL_SCALE;
 		}
 		
-		float sizeBgY = m_BallBgList[1].renderer.bounds.extents.y * 2.0f;
+		float sizeBgY = m_BallBgList[0].renderer.bounds.extents.y * 2.0f;
         Vector3 _bgPos;
 		int _yOffset = 0;
 		for (int _curBg = m_BallBgList.Count - 1; _curBg > 0; _curBg--)

@@ -62,7 +62,7 @@ public class PopupManager : MonoBehaviour
     /**
      * Unity methods
      */
-    void Start()
+    void Awake()
     {
         m_PopupList = new List<DelayedPopups>();
     }

@@ -256,6 +256,7 @@ public class ScoreManager : MonoBehaviour {
                 {
                     Destroy(m_PopupScore[i].m_Text);
                     m_PopupScore.RemoveAt(i);
+                    i--;
                 }
             }
         }
