@@ -413,8 +413,8 @@ public class Ball : MonoBehaviour
 			if((transform.position -BuzzManager.GetInstance().transform.position).magnitude > 15.0f
 			|| transform.position.y< -0.2f)
 			{
-				BallManager.GetInstance().Forgot(this);
-				DeleteAssets();
+				if(DeleteAssets())
+					BallManager.GetInstance().Forgot(this);
 				
 				return false;
 			}
@@ -519,7 +519,7 @@ public class Ball : MonoBehaviour
 				}
 				RaycastHit[] hits			= new RaycastHit[4];
 
-				Quaternion localSpacePerp	= Quaternion.LookRotation(GetPointOnCurve(offset),GetPointOnCurve(offset+1));
+				Quaternion localSpacePerp	= Quaternion.LookRotation(GetPointOnCurve(offset+1)-pos);
 
 				m_DebugRay[0]				= new Ray(pos + localSpacePerp * Vector3.up   * 0.05f, GetPointOnCurve(offset+1)-pos);
 				m_DebugRay[1]				= new Ray(pos + localSpacePerp * Vector3.down * 0.05f, GetPointOnCurve(offset+1)-pos);

@@ -97,9 +97,9 @@ public class PiecesTests
 
 	static HingeJoint Joint(string name) { return GameObject.Find(name).GetComponent<HingeJoint>(); }
 
-	// Level 43 (level_buttonintro): the mill's motor waits for the opening's end; a hit button turns on its
-	// machine's motor; a contact with a gear reverses both gears, once in 2 s; a wheel in the train's zone reverses
-	// the train's wheels.
+	// Level 43 (level_buttonintro): the motor of the mill, hinged to the world, waits for the opening's end; a hit
+	// button turns on its machine's motor; a contact with a gear reverses both gears, once in 2 s; a wheel in the
+	// train's zone reverses the train's wheels.
 	[Fact]
 	public void ButtonsAndTriggersSwitchMotors()
 	{
@@ -235,6 +235,18 @@ public class PiecesTests
 		Assert.Equal(4, GUI_BallCounter.GetInstance().GetActiveBallCount());
 		Assert.Equal(InfoManager.BallType.TYPE_AutoBall, GUI_BallCounter.GetInstance().GetNextBallType());
 		Assert.Equal(InfoManager.BallType.TYPE_AutoBall, BuzzManager.GetInstance().m_Weapon);
+
+		// a short run puts the ball in hand back; the auto ball, held aimed to the other side, fires along this aim
+		Vector2 arrow = Host.ScreenPointOf(GameObject.Find("gui_arrow_left")).Value;
+		Host.Touch(arrow, TouchPhase.Began); Host.Frame();
+		for (int i = 0; i < 5; i++) { Host.Touch(arrow + Vector2.up * i, TouchPhase.Moved); Host.Frame(); }
+		Host.Touch(arrow, TouchPhase.Ended); Host.Frames(10);
+		Vector2 from = Play.BuzzOnScreen();
+		Host.Touch(from, TouchPhase.Began); Host.Frame();
+		for (int i = 0; i < 70; i++) { Host.Touch(new Vector2(from.x - 200f, 60f), TouchPhase.Moved); Host.Frame(); }
+		Ball[] shots = Object.FindObjectsOfType<Ball>().Where(b => b.m_BallType == InfoManager.BallType.TYPE_AutoBall && b.m_BallState == Ball.BallState.STATE_SHOT).ToArray();
+		Assert.NotEmpty(shots);
+		Assert.All(shots, b => Assert.True(b.transform.position.x > 0.3f));
 		Play.NoExceptions();
 	}
 

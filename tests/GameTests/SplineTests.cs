@@ -19,13 +19,19 @@ public class SplineTests
 			point.transform.parent = points.transform;
 			point.transform.position = corner;
 		}
-		points.AddComponent<TCB>();
+		points.AddComponent<TCB>().m_Bias = 0.5f;
 
 		Host.Frame();
 		Assert.True(Vector3.Distance(tracer.transform.position, corners[0]) < 0.5f);
-		Host.Frames(59);
+		Host.Frames(57);
+		Vector3 before = tracer.transform.position;
+		Host.Frames(2);
 		Assert.True(Vector3.Distance(tracer.transform.position, corners[1]) < 0.1f, tracer.transform.position.ToString());
-		Host.Frames(60);
+		Vector3 at = tracer.transform.position;
+		Host.Frames(2);
+		// biased, but without continuity: the way in and the way out meet at the corner without a kink
+		Assert.True(Vector3.Dot((at - before).normalized, (tracer.transform.position - at).normalized) > 0.96f);
+		Host.Frames(58);
 		Assert.True(Vector3.Distance(tracer.transform.position, corners[2]) < 0.1f, tracer.transform.position.ToString());
 		Play.NoExceptions();
 	}

@@ -227,7 +227,7 @@ public class CameraManager : MonoBehaviour
     {
       if (m_ManualCameraBackup == null)
       {
-        if (transform.Find("_backupCam") == null)
+        if (transform.parent.Find("_backupCam") == null)
         {
           GameObject go = new GameObject();
           go.transform.parent = transform.parent;
@@ -398,8 +398,6 @@ public class CameraManager : MonoBehaviour
     
     if (m_TargettingLookActualOffset != m_TargettingLookRealOffset)
     {
-      m_TargettingLookRealOffset = m_TargettingLookActualOffset;
-      
       Vector3 delta = (m_TargettingLookActualOffset - m_TargettingLookRealOffset).normalized * Time.deltaTime * 4;
       
       if (Vector3.Dot(m_TargettingLookRealOffset - m_TargettingLookActualOffset,m_TargettingLookRealOffset + delta - m_TargettingLookActualOffset) < 0)

@@ -354,7 +354,7 @@ public class Alien : MonoBehaviour
     void UpdateSceneBeginAnimation()
     {
         Vector3 myPos = this.gameObject.transform.position;
-        myPos.y -= TARGETTING_ANIM_TIME;
+        myPos.y -= TARGETTING_ANIM_TIME * Time.deltaTime * 60.0f;
         if( myPos.y <= m_FinalPosition.y )
         {
             myPos = m_FinalPosition;

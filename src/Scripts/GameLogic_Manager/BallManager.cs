@@ -132,7 +132,7 @@ public class BallManager : MonoBehaviour {
     //////////////////////////////////////
     public void UpdateBalls()
     {
-        for (int i = 0; i < m_BallList.Count; i++)
+        for (int i = m_BallList.Count - 1; i >= 0; i--)
         {
             if (m_BallList[i].UpdateBall())
             {

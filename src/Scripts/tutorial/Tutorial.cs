@@ -103,7 +103,7 @@ public class Tutorial : MonoBehaviour
 
 		Camera.main.rect = new Rect(0,0,1,1);
 
-		m_Progress = 5;
+		m_Progress = 6;
 	}
 
 	public void TouchBegin(string buttonName)
@@ -408,6 +408,7 @@ public class Tutorial : MonoBehaviour
 			if(!m_BouncingEffectList[i].Update())
 			{
 				m_BouncingEffectList.RemoveAt(i);
+				--i;
 				continue;
 			}
 		}

@@ -164,12 +164,14 @@ public class TriggerEvent : MonoBehaviour {
 			if ( go.GetComponent<HingeJoint>())
 			{
 				go.GetComponent<HingeJoint>().useMotor = on;
+				did = true;
 			}
 			for (int i =0; i < go.transform.childCount; i++)
 			{
 				if ( go.transform.GetChild(i).GetComponent<HingeJoint>())
 				{
 					go.transform.GetChild(i).GetComponent<HingeJoint>().useMotor = on;
+					did = true;
 				}
 			}
 		}

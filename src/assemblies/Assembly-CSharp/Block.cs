@@ -162,10 +162,10 @@ public class Block : MonoBehaviour
         
         if (m_JointOwner)
         {
-            if (tHingeJoint != null && tHingeJoint.connectedBody.GetComponent<Block>() != null)
+            if (tHingeJoint != null && tHingeJoint.connectedBody != null && tHingeJoint.connectedBody.GetComponent<Block>() != null)
                 tHingeJoint.connectedBody.GetComponent<Block>().SetJointHolder();
                 
-            if (tJoint != null && tJoint.connectedBody.GetComponent<Block>() != null)
+            if (tJoint != null && tJoint.connectedBody != null && tJoint.connectedBody.GetComponent<Block>() != null)
                 tJoint.connectedBody.GetComponent<Block>().SetJointHolder();
                 
 			m_DoImplosion=false;

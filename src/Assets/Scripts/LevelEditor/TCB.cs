@@ -158,8 +158,8 @@ public class TCB : MonoBehaviour {
 	{
 		float preComA = (1 - m_Tension) * (1 + m_Continuity) * (1 + m_Bias)/2;
 		float preComB = (1 - m_Tension) * (1 - m_Continuity) * (1 - m_Bias)/2;
-		float preComC = (1 - m_Tension) * (1 + m_Continuity) * (1 - m_Bias)/2;
-		float preComD = (1 - m_Tension) * (1 - m_Continuity) * (1 + m_Bias)/2;
+		float preComC = (1 - m_Tension) * (1 - m_Continuity) * (1 + m_Bias)/2;
+		float preComD = (1 - m_Tension) * (1 + m_Continuity) * (1 - m_Bias)/2;
 
 
 		m_AList.Add (new Vector3 (

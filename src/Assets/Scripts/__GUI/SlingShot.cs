@@ -260,8 +260,8 @@ public class SlingShot : MonoBehaviour {
 		m_CropIndex = -1;
 		Vector3 hitDistancePosition = Vector3.zero;
 		if(hitDistance != 0) {
-			m_CropIndex = (int) (m_ElementSize * hitDistance) - 3;
-			hitDistancePosition = fromPos + (toPos - fromPos).normalized * (toPos - fromPos).magnitude * hitDistance * 1.0f;
+			m_CropIndex = Mathf.Clamp((int) (m_ElementSize * hitDistance / (toPos - fromPos).magnitude) - 3, 2, m_ElementSize);
+			hitDistancePosition = fromPos + (toPos - fromPos).normalized * hitDistance;
 			
 			m_TargetPos = hitDistancePosition;
 		}
@@ -310,7 +310,7 @@ public class SlingShot : MonoBehaviour {
 		}
 		else
 		if(arrowPoolSize >= 1) {
-			for(int i  = (int) arrowPoolSize - 1; i < m_ScreenArrowList.Count; i++) {
+			for(int i  = Mathf.CeilToInt(arrowPoolSize) - 1; i < m_ScreenArrowList.Count; i++) {
 				SetVisibility(m_ScreenArrowList[i].transform, false);
 			}
 		}
@@ -448,6 +448,7 @@ public class SlingShot : MonoBehaviour {
 				if(Time.time - m_InitTimeStamp > 0.75f && Time.time - m_InterShootTimeStamp > 0.2f) {
 					m_InterShootTimeStamp = Time.time;
 
+					SetPositions(BuzzManager.GetInstance().GetPosition() + Vector3.up * 0.1f, m_DistantPosition + Vector3.up * SlingManager.GetInstance().GetPower(-1.0f) * 0.15f, m_HitDistance);
 					m_Ball.Strike(m_Elements, m_TargetPos, m_TargetBlock);
 					m_Ball = ObtainBall(InfoManager.BallType.TYPE_AutoBall);
 				}

@@ -86,7 +86,7 @@ public class AlienManager : MonoBehaviour
 
       if (costumeIdx >= 4)
       {
-        costumeIdx = UnityEngine.Random.Range(0, 1);
+        costumeIdx = UnityEngine.Random.Range(0, 4);
       }
     }
     m_KinematicBarrier = new GameObject();

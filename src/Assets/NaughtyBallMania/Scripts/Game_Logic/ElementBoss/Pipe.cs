@@ -104,6 +104,8 @@ public class Pipe : MonoBehaviour
         for (int _i = 0; _i < sender.GetComponent<Pipe>().m_NeighborList.Count; _i++)
         {
             PipeNeighbor _neighbor = sender.GetComponent<Pipe>().m_NeighborList[_i];
+            if (_neighbor.m_GObj == null)
+                continue;
             if (_neighbor.m_Type == pipeElementType.PIPE && _neighbor.m_GObj.GetComponent<Pipe>().m_Id != previousID)
             {
                 ShiftNotifyAllEndings(sender.GetComponent<Pipe>().m_NeighborList[_i].m_GObj, sender.GetComponent<Pipe>().m_Id);
@@ -111,9 +113,7 @@ public class Pipe : MonoBehaviour
             else if (_neighbor.m_Type == pipeElementType.TRIGGER && previousID != m_SenderId)
             {
                 Debug.Log("previous id is " + previousID+" this id is "+sender.GetComponent<Pipe>().m_Id + " sender "+m_SenderId);
-                Transform _neigborTrigger=sender.transform.Find("pipeTrigger");
-                if (!_neigborTrigger)
-                    _neigborTrigger = sender.transform.Find("pipeTriggerOut");
+                Transform _neigborTrigger=_neighbor.m_GObj.transform;
                 _neigborTrigger.GetComponent<PipeTrigger>().ShitObjNotify(m_TransitObjectType, (_i == 0 ? m_TransitObject : null), true);
             }
         }

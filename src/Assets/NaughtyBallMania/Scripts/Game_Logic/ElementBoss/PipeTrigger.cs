@@ -255,6 +255,9 @@ public class PipeTrigger : MonoBehaviour
         if(transform.parent!=null)
             Destroy(transform.parent.gameObject);
 
+        if(m_Target!=null)
+            Destroy(m_Target);
+
         Destroy(this);
         Destroy(gameObject);
         m_BallsInPipes = 0;
