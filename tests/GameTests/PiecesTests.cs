@@ -2,7 +2,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-// L3's level pieces and L4's special balls, each in a level of the level table, started from the menu.
+// The level pieces and the special balls, each in a level of the level table, started from the menu.
 public class PiecesTests
 {
 	// A throw to the side by x (200: to the left, the level's pieces), then frames until the ball leaves its

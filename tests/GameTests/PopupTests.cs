@@ -3,7 +3,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-// The menu's popups (M4 options, M5 credits and privacy, M6 achievements, M7 back key). A popup opened while no popup is
+// The menu's popups (options, credits and privacy, achievements, back key). A popup opened while no popup is
 // up skips the end of the next touch (PopupManager.SetTouchEnviromentToPopup), so its first button is tapped twice.
 public class PopupTests
 {

@@ -3,7 +3,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-// Sounds (L8) and achievements (L9) through level 1 (examples/Play/Scenes/level_connectedbuildings.scene) as the game
+// Sounds and achievements through level 1 (examples/Play/Scenes/level_connectedbuildings.scene) as the game
 // plays it. The clips are blank: a sound that played has its AudioSource (SfxManager makes one the first time a sound
 // plays) with a clip of the sound's name; a looping one is still playing.
 public class SoundTests
