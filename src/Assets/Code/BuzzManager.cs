@@ -285,12 +285,12 @@ public class BuzzManager : MonoBehaviour {
 
         m_TouchState = TouchState.TOUCH_ENDED;
 
-		GameObject[] parts = GameObject.FindGameObjectsWithTag("Particle") as GameObject[];
+		GameObject[] parts = GameObject.FindGameObjectsWithTag("Particle");
 		foreach(var part in parts) {
 			part.particleEmitter.emit = false;
 		}
 
-	    (GameObject.FindGameObjectWithTag("GroundParticle") as GameObject).particleEmitter.emit = false;
+	    GameObject.FindGameObjectWithTag("GroundParticle").particleEmitter.emit = false;
 
 
         m_RightFootEvent = new AnimationEvent();
@@ -658,8 +658,8 @@ public class BuzzManager : MonoBehaviour {
             Idle();
 		} else {
             ActionGUIManager.GetInstance().ShowAllWeapons();
-            (GameObject.FindGameObjectWithTag("GroundParticle") as GameObject).particleEmitter.emit = false;
-			GameObject[] objs = GameObject.FindGameObjectsWithTag("Particle") as GameObject[];
+            GameObject.FindGameObjectWithTag("GroundParticle").particleEmitter.emit = false;
+			GameObject[] objs = GameObject.FindGameObjectsWithTag("Particle");
 			foreach(var obj in objs) {
 				obj.particleEmitter.emit = false;
 			}
@@ -798,9 +798,7 @@ public class BuzzManager : MonoBehaviour {
 			match++;
 		}
 		float factor = (myDot - m_Paths[match-1].x)/(m_Paths[match].x - m_Paths[match-1].x);
-        Vector2 data = m_Paths[match];
-        float result =  ((data.y - m_Paths[match - 1].y) * factor) + m_Paths[match - 1].y;
-		return result; 
+		return ((m_Paths[match].y - m_Paths[match - 1].y) * factor) + m_Paths[match - 1].y;
 	}
 	
 	public void CreateBomb(Vector3 position) {

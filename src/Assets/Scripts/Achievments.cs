@@ -412,7 +412,7 @@ public class Achievments : UnityEngine.MonoBehaviour
         if (toPixele.x > InfoManager.GetInstance().GetScreenWidth())
         {
             UnityEngine.Vector3 tempScale   = main.transform.FindChild("gui_panel_achievement").transform.localScale;
-            float tempK                     = (float)InfoManager.GetInstance().GetScreenWidth() / toPixele.x;
+            float tempK                     = InfoManager.GetInstance().GetScreenWidth() / toPixele.x;
             tempScale.x                    *= tempK;
             main.transform.FindChild("gui_panel_achievement").transform.localScale = tempScale;
 

@@ -101,8 +101,7 @@ public class ActionGUIItem : MonoBehaviour {
 			m_InterpolationTimeStamp = Time.time;
 		}
 
-		Vector3 ani = Vector3.down * Mathf.Sin( m_Index * 1.5f + Time.time * 2 ) * 0.05f;
-		m_TargetPosition += ani;
+		m_TargetPosition += Vector3.down * Mathf.Sin( m_Index * 1.5f + Time.time * 2 ) * 0.05f;
 
 		m_TargetPosition += m_BuzzRealOffset;
 
@@ -139,8 +138,7 @@ public class ActionGUIItem : MonoBehaviour {
 			m_TargetScale *= 0;
 			m_SelectedEffectTrigged = true;
 		}
-		Color color = new Color(1f, 1f, 1f, alpha);
-		renderer.material.color = color;
+		renderer.material.color = new Color(1f, 1f, 1f, alpha);
 
 		transform.localScale = m_ActualScale;
 	}

@@ -186,7 +186,7 @@ public class ActionGUIManager : MonoBehaviour {
 
     FloatingWindowManager.GetInstance().DropInstance();
 
-    m_UsedDialog = (int) InfoManager.GetInstance().GetLevelIndex(Application.loadedLevelName);
+    m_UsedDialog = InfoManager.GetInstance().GetLevelIndex(Application.loadedLevelName);
 
 
     m_ActionButton.transform.position = this.camera.ScreenToWorldPoint(new Vector3(   InfoManager.GetInstance().GetScreenWidth() * 0.5f  , InfoManager.GetInstance().GetScreenHeight() *0.01f , 0));
@@ -239,8 +239,7 @@ public class ActionGUIManager : MonoBehaviour {
     
     foreach(GameObject g in m_ItemList)
     {
-      Vector3 vpos = g.transform.position;
-      aTouchPoint.z = vpos.z;
+      aTouchPoint.z = g.transform.position.z;
       float dist = (g.transform.position - aTouchPoint).magnitude;
       
       ActionGUIItem item = g.GetComponent<ActionGUIItem>();
@@ -363,7 +362,7 @@ public class ActionGUIManager : MonoBehaviour {
     if(m_GuiActivationDelayTime > 0 && m_GuiActivationDelayTime < Time.time)
       ActivateGui(true,0);
     
-    Ball b = ((BallManager) BallManager.GetInstance()).GetBall();
+    Ball b = BallManager.GetInstance().GetBall();
     
     if(GUI_BallCounter.GetInstance().m_Limited_Balls)
     {

@@ -782,8 +782,7 @@ public class Alien : MonoBehaviour
                     this.gameObject.rigidbody.centerOfMass = Vector3.down * GROUND_ZERO;
                 }
 
-                float timeX = UnityEngine.Random.Range( UNDER_ATTACK_ANIM_TIME, 1.5f );
-                m_AnimationTimer = Time.time + timeX;
+                m_AnimationTimer = Time.time + UnityEngine.Random.Range( UNDER_ATTACK_ANIM_TIME, 1.5f );
 
                 m_CurrentAnimation = "alien_landingfromfall";
                 animation[ m_CurrentAnimation ].speed = BuzzManager.GetInstance().SPEED_MULTIPLIER;
@@ -946,7 +945,7 @@ public class Alien : MonoBehaviour
     {
         if( m_AlreadyCounted )
         {
-            if( ( col.collider as Collider ).tag != "GroundTag" )
+            if( col.collider.tag != "GroundTag" )
             {
                 m_CollisionFlag = true;
                 m_LastCollision = CollisionState.COL_SOMETHINGELSE;
@@ -955,7 +954,7 @@ public class Alien : MonoBehaviour
         }
         m_CollisionFlag = true;
         
-        string colTag = ( col.collider as Collider ).tag;
+        string colTag = col.collider.tag;
         if( colTag == "Block_Metal" || colTag == "Block_MetalDynamic" || colTag == "Block_Accelerated" ||
             colTag == "VisualStatic" )
         {

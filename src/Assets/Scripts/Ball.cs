@@ -781,11 +781,11 @@ public class Ball : MonoBehaviour
 
 		if(m_BallType == InfoManager.BallType.TYPE_ImpactBall)
 		{
-			((GameObject)transform.GetChild(0).GetChild(0).gameObject).GetComponent<MeshRenderer>().enabled = false;
+			transform.GetChild(0).GetChild(0).gameObject.GetComponent<MeshRenderer>().enabled = false;
 		}
 		else
 		{	
-			((GameObject)transform.GetChild(0).gameObject).GetComponent<MeshRenderer>().enabled = false;
+			transform.GetChild(0).gameObject.GetComponent<MeshRenderer>().enabled = false;
 		}
 		SetVisibility(false);
 		
@@ -797,11 +797,11 @@ public class Ball : MonoBehaviour
 	{
 		if(m_BallType == InfoManager.BallType.TYPE_ImpactBall)
 		{
-			((GameObject)transform.GetChild(0).GetChild(0).gameObject).GetComponent<MeshRenderer>().enabled = true;
+			transform.GetChild(0).GetChild(0).gameObject.GetComponent<MeshRenderer>().enabled = true;
 		}
 		else
 		{
-			((GameObject)transform.GetChild(0).gameObject).GetComponent<MeshRenderer>().enabled = true;
+			transform.GetChild(0).gameObject.GetComponent<MeshRenderer>().enabled = true;
 		}
 		
 		m_BallState					= BallState.STATE_SHOT;
@@ -1041,8 +1041,7 @@ public class Ball : MonoBehaviour
 	private int GetAnimFrame() {
 		int animsPerSecond      = 15;
 		int animFrames          = 16;
-		int animFrame           = (int)(((m_CurrentTime - m_InitTime) * animsPerSecond) % animFrames);
-		return animFrame;
+		return (int)(((m_CurrentTime - m_InitTime) * animsPerSecond) % animFrames);
 		
 	}
 

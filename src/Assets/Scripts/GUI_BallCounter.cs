@@ -154,8 +154,7 @@ public class GUI_BallCounter : MonoBehaviour
 	{
 		if (m_Singleton == null)
 		{
-			GUI_BallCounter n = new GameObject("#GUI_BallCounterObject").AddComponent<GUI_BallCounter>();
-			m_Singleton = n;
+			m_Singleton = new GameObject("#GUI_BallCounterObject").AddComponent<GUI_BallCounter>();
 		}
 		return m_Singleton;
 	}
@@ -320,9 +319,7 @@ public class GUI_BallCounter : MonoBehaviour
 				
 				m_WarningGlow.active = true;
                 m_WarningGlow.transform.position = m_BallBgList[0].transform.position + ActionGUIManager.GetInstance().camera.transform.forward * 0.1f;
-				float tm = Time.time * 10.0f;
-				float sinus = Mathf.Sin(tm);
-				m_WarningGlow.transform.localScale = Vector3.one * (sinus * 10.0f + BIG_BALL_SCALE);
+				m_WarningGlow.transform.localScale = Vector3.one * (Mathf.Sin(Time.time * 10.0f) * 10.0f + BIG_BALL_SCALE);
 			
 			}
 			

@@ -303,8 +303,7 @@ public class GUI_Effects : MonoBehaviour
 		y += yBounce;
 		
 		m_ThisTransform.position = new Vector3(x ,y, z);
-		Vector3 scale = Vector3.Slerp(_data.m_BeginScale, _data.m_FinalScale, dt);
-		m_ThisTransform.localScale = scale;
+		m_ThisTransform.localScale = Vector3.Slerp(_data.m_BeginScale, _data.m_FinalScale, dt);
 		
 		return false;
 	}

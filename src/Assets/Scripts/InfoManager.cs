@@ -165,15 +165,13 @@ public class InfoManager : MonoBehaviour
     {
         if (root == null)
         {
-            GameObject newgo;
             foreach (GameObject go in FindObjectsOfType(typeof(GameObject)))
             {
-                newgo = ((GameObject)go);
-                if (newgo.transform.parent == null)
+                if (go.transform.parent == null)
                 {
-                    if (newgo.name == name)
+                    if (go.name == name)
                     {
-                        return newgo.transform;
+                        return go.transform;
                     }
                     
                 }
@@ -666,9 +664,7 @@ public class InfoManager : MonoBehaviour
             SfxManager.GetInstance().m_MusicOnOff = 1;
             SfxManager.GetInstance().m_SoundOnOff = 1;
 
-            string temp = Application.systemLanguage + "";
-
-            switch (temp)
+            switch (Application.systemLanguage + "")
             {
                 case "English":
                     el = TextsFile.lang.EN;

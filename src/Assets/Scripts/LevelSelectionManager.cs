@@ -515,8 +515,7 @@ public class LevelSelectionManager : MonoBehaviour
 
         if (l_Episode.Find("7_moreCytera"))
         {
-            GameObject l_Plane7 = l_Episode.Find("7_moreCytera").gameObject;
-            Destroy(l_Plane7);
+            Destroy(l_Episode.Find("7_moreCytera").gameObject);
         }
 
         if (_FromOptions)
@@ -524,8 +523,7 @@ public class LevelSelectionManager : MonoBehaviour
             SetEpisodeTitle(false);
             if (!_FromReset)
             {
-                GameObject l_Total = m_EpisodeStars.transform.FindChild("total").gameObject;
-                Destroy(l_Total);
+                Destroy(m_EpisodeStars.transform.FindChild("total").gameObject);
 
                 GameObject l_Total2 = TextManager.GetInstance().GetWord(TextsFile.GetText(StringConst.STR_KEY.LABEL_TOTAL), TextManager.TextSkin.F_Normal, TextManager.Align.ACenter);
                 l_Total2.name = "total";
@@ -573,8 +571,7 @@ public class LevelSelectionManager : MonoBehaviour
 
                 if (l_Path.GetChild(i + 1).transform.FindChild("txt"))
                 {
-                    GameObject l_Txt = l_Path.GetChild(i + 1).transform.FindChild("txt").gameObject;
-                    Destroy(l_Txt);
+                    Destroy(l_Path.GetChild(i + 1).transform.FindChild("txt").gameObject);
                 }
                 GameObject l_Text = TextManager.GetInstance().GetWord(TextsFile.GetText(StringConst.STR_KEY.COMMING_SOON), TextManager.TextSkin.F_Yellow, TextManager.Align.ACenter);
 
@@ -621,8 +618,7 @@ public class LevelSelectionManager : MonoBehaviour
 
                 if (l_Path.GetChild(i + 1).transform.FindChild("txt"))
                 {
-                    GameObject l_Txt = l_Path.GetChild(i + 1).transform.FindChild("txt").gameObject;
-                    Destroy(l_Txt);
+                    Destroy(l_Path.GetChild(i + 1).transform.FindChild("txt").gameObject);
                 }
                 string l_Str = TextsFile.GetText(StringConst.STR_KEY.UNLOCK_NOW);
                 if (i == COMING_SOON_EPISODE_ID - 2)
@@ -953,7 +949,6 @@ public class LevelSelectionManager : MonoBehaviour
         m_EpisodesMagnetAttenuationSpeed = Mathf.Min(0.3f, Mathf.Max((m_RealEpisodesPosition - l_DestCamPos).magnitude, 0.2f));
 
         m_ActualEpisodesPosition = l_DestCamPos;
-        Transform l_GuiRoot = transform.Find("GUI_EpisodesSelect");
         Transform l_EpisodesRoot = transform.Find("GUI_EpisodesSelect");
         Transform l_Max = l_EpisodesRoot.GetChild(l_EpisodesRoot.childCount - 1);
         Transform l_Min = l_EpisodesRoot.GetChild(0);
@@ -1455,8 +1450,7 @@ public class LevelSelectionManager : MonoBehaviour
         {
             if (starsBar.transform.FindChild("total"))
             {
-                GameObject l_TotalDestroy = starsBar.transform.FindChild("total").gameObject;
-                Destroy(l_TotalDestroy);
+                Destroy(starsBar.transform.FindChild("total").gameObject);
             }
             GameObject l_Text2 = TextManager.GetInstance().GetWord(TextsFile.GetText(StringConst.STR_KEY.LABEL_TOTAL), TextManager.TextSkin.F_Normal, TextManager.Align.ACenter);
 

@@ -84,8 +84,7 @@ public class Pipe : MonoBehaviour
             }
         }
         if (m_IsPipeIn) {
-            Transform _t = transform.Find("pipe_in_in");
-            _t.renderer.materials[2].mainTextureOffset = Vector2.one * Time.time;
+            transform.Find("pipe_in_in").renderer.materials[2].mainTextureOffset = Vector2.one * Time.time;
         }
     }
     public bool Action()
@@ -113,8 +112,7 @@ public class Pipe : MonoBehaviour
             else if (_neighbor.m_Type == pipeElementType.TRIGGER && previousID != m_SenderId)
             {
                 Debug.Log("previous id is " + previousID+" this id is "+sender.GetComponent<Pipe>().m_Id + " sender "+m_SenderId);
-                Transform _neigborTrigger=_neighbor.m_GObj.transform;
-                _neigborTrigger.GetComponent<PipeTrigger>().ShitObjNotify(m_TransitObjectType, (_i == 0 ? m_TransitObject : null), true);
+                _neighbor.m_GObj.GetComponent<PipeTrigger>().ShitObjNotify(m_TransitObjectType, (_i == 0 ? m_TransitObject : null), true);
             }
         }
     }

@@ -969,8 +969,7 @@ public class ScoreManager : MonoBehaviour {
                 str = "0" + str;
             }
             m_ScoreText = TextManager.GetInstance().GetWord(str, TextManager.TextSkin.F_White, TextManager.Align.ACenter, null, 1.0f);
-            Vector3 pos = GetGuiIngameScorePos();
-            m_ScoreText.transform.localPosition = pos;
+            m_ScoreText.transform.localPosition = GetGuiIngameScorePos();
 
         }
 

@@ -770,8 +770,7 @@ public class SfxManager : MonoBehaviour {
 			           _randomIndex + " / " + m_Playlist.Count + "; at:" + Time.time );
 			_randomIndex = 0;
 		}
-		Sounds _ret = m_Playlist[ _randomIndex ];
-		return _ret;
+		return m_Playlist[ _randomIndex ];
 	}
 
 	public void StopRewardsScreenSounds () {

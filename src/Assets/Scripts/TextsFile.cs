@@ -112,8 +112,7 @@ public class TextsFile: MonoBehaviour {
 		m_HashList[StringConst.STR_KEY.EMPTY] = empty_field;
 
 
-		bool res = LoadFromFile(language);
-		if(!res) {
+		if(!LoadFromFile(language)) {
 			for(int s=0; s<100; s++) {
 				TextField new_field;
 				new_field.m_x = 0f;

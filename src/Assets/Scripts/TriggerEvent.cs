@@ -110,7 +110,6 @@ public class TriggerEvent : MonoBehaviour {
 			return false;
 		}
 		{
-			Vector3 death;
 			HingeJoint hj;
 			GameObject go =obj.transform.parent.gameObject;
 			if ( go.GetComponent<Train>()) go.GetComponent<Train>().TriggerRewerseMe();
@@ -119,8 +118,7 @@ public class TriggerEvent : MonoBehaviour {
 				hj = go.transform.GetChild(i).GetComponent<HingeJoint>();
 				if (hj && hj.useMotor)
 				{
-					death = hj.axis * -1;
-					hj.axis = death;
+					hj.axis = hj.axis * -1;
 					did = true;
 				}
 			}
@@ -136,13 +134,11 @@ public class TriggerEvent : MonoBehaviour {
 			return false;
 		}
 		{
-			Vector3 death;
 			HingeJoint hj;
 			hj = obj.GetComponent<HingeJoint>();
 			if (hj && hj.useMotor)
 			{
-				death = hj.axis * -1;
-				hj.axis = death;
+				hj.axis = hj.axis * -1;
 				did = true;
 			}
 		}

@@ -338,8 +338,7 @@ public class RewardAnimation : MonoBehaviour
             }
         }
 
-        int hintListSize = hintList.Count;
-        int randomIndex = Random.Range(0, hintListSize);
+        int randomIndex = Random.Range(0, hintList.Count);
         StringConst.STR_KEY result = hintList[randomIndex];
 
         if (it_is_later_used)
@@ -720,8 +719,7 @@ public class RewardAnimation : MonoBehaviour
             SfxManager.GetInstance().Play(SfxManager.Sounds.TS_StarRewards_1a, 0.9403115f + m_RewardStars * 0.0596885f * 2.0f, 0.8f);
         }
 
-        Vector3 scale = new Vector3(scale1, 1.0f, 1.0f);
-        _shield.FindChild("bar").transform.FindChild("progressbar").transform.localScale = scale;
+        _shield.FindChild("bar").transform.FindChild("progressbar").transform.localScale = new Vector3(scale1, 1.0f, 1.0f);
 
         return complete;
     }

@@ -369,7 +369,7 @@ public class SlingShot : MonoBehaviour {
 					SetPositions(BuzzManager.GetInstance().GetPosition() + Vector3.up * 0.1f, m_DistantPosition + Vector3.up * SlingManager.GetInstance().GetPower(-1.0f) * 0.15f, m_HitDistance);
 
 					// Attack the focused aliens
-					((AlienManager)AlienManager.GetInstance()).AttackFocusedAliens();
+					AlienManager.GetInstance().AttackFocusedAliens();
 
 					m_Ball.Strike(m_Elements, m_TargetPos, m_TargetBlock);
 					ScoreManager.GetInstance().BallWasShooted();

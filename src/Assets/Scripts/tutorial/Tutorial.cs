@@ -132,12 +132,12 @@ public class Tutorial : MonoBehaviour
 
 			m_TextSkin1.transform.parent = m_GUITutorial.Find("gui_tutorial_tablefront");
 
-			m_TextSkin1.transform.position = m_TextSkin1.transform.parent.position + Vector3.up * ((m_TextSkin1.transform.parent as Transform).renderer.bounds.extents.y * 0.85f) + Vector3.back * 0.01f + Vector3.right * 0.08f;
+			m_TextSkin1.transform.position = m_TextSkin1.transform.parent.position + Vector3.up * (m_TextSkin1.transform.parent.renderer.bounds.extents.y * 0.85f) + Vector3.back * 0.01f + Vector3.right * 0.08f;
 
-			float scale = (((Transform)m_TextSkin1.transform.parent).renderer.bounds.extents.x * 2 - 2.35f)/m_TextSkin1.GetComponent<Boundary>().extents.x/m_TextSkin1.transform.parent.parent.localScale.x;
+			float scale = (m_TextSkin1.transform.parent.renderer.bounds.extents.x * 2 - 2.35f)/m_TextSkin1.GetComponent<Boundary>().extents.x/m_TextSkin1.transform.parent.parent.localScale.x;
 
 			if(scale > (m_TextSkin1.transform.parent.renderer.bounds.extents.y*0.07f))
-				scale = (m_TextSkin1.transform.parent as Transform).renderer.bounds.extents.y*0.07f;
+				scale = m_TextSkin1.transform.parent.renderer.bounds.extents.y*0.07f;
 
 			m_TextSkin1.transform.localScale = Vector3.one * scale;
 
@@ -166,7 +166,7 @@ public class Tutorial : MonoBehaviour
 			}
 			else
 			{
-				m_TextSkin2.transform.position = m_TextSkin2.transform.parent.position + Vector3.up * ((m_TextSkin2.transform.parent as Transform).renderer.bounds.extents.y * 0.85f) + Vector3.back * 0.01f;
+				m_TextSkin2.transform.position = m_TextSkin2.transform.parent.position + Vector3.up * (m_TextSkin2.transform.parent.renderer.bounds.extents.y * 0.85f) + Vector3.back * 0.01f;
 			}
 
 			m_BouncingEffectList.Add(new BouncingEffectData(m_TextSkin2.transform));

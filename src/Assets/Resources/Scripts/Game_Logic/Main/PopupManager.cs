@@ -722,8 +722,7 @@ public class PopupManager : MonoBehaviour
         // Remove prev value
         if ( pageTitle.childCount > 0 )
         {
-            GameObject old = pageTitle.GetChild(0).gameObject;
-            Destroy(old);
+            Destroy(pageTitle.GetChild(0).gameObject);
         }
         
         GameObject text = TextManager.GetInstance().GetWord(TextsFile.GetText(StringConst.STR_KEY.OPTIONS), TextManager.TextSkin.F_Blue, TextManager.Align.ACenter);
@@ -740,8 +739,7 @@ public class PopupManager : MonoBehaviour
         // Paga 2 - languages
         if ( opt.transform.FindChild("language").transform.childCount > 0 )
         {
-            GameObject old = opt.transform.FindChild("language").transform.GetChild(0).gameObject;
-            Destroy(old);
+            Destroy(opt.transform.FindChild("language").transform.GetChild(0).gameObject);
         }
 
         GameObject text1 = TextManager.GetInstance().GetWord(TextsFile.GetText(StringConst.STR_KEY.LANGUAGE), TextManager.TextSkin.F_Normal, TextManager.Align.ACenter);
@@ -757,8 +755,7 @@ public class PopupManager : MonoBehaviour
         // Page 3 - reset profile
         if ( opt.transform.FindChild("resetProfile").transform.childCount > 0 )
         {
-            GameObject old = opt.transform.FindChild("resetProfile").transform.GetChild(0).gameObject;
-            Destroy(old);
+            Destroy(opt.transform.FindChild("resetProfile").transform.GetChild(0).gameObject);
         }
 
         GameObject text3 = TextManager.GetInstance().GetWord(TextsFile.GetText(StringConst.STR_KEY.RESET_PROFILE), TextManager.TextSkin.F_Blue, TextManager.Align.ACenter);
@@ -769,8 +766,7 @@ public class PopupManager : MonoBehaviour
         // Page 4 - unlock all
         if ( opt.transform.FindChild("unlockAll").transform.childCount > 0 )
         {
-            GameObject old = opt.transform.FindChild("unlockAll").transform.GetChild(0).gameObject;
-            Destroy(old);
+            Destroy(opt.transform.FindChild("unlockAll").transform.GetChild(0).gameObject);
         }
 
         GameObject text4 = TextManager.GetInstance().GetWord(TextsFile.GetText(StringConst.STR_KEY.STR_CREDITS_TITLE), TextManager.TextSkin.F_Blue, TextManager.Align.ALeft);
