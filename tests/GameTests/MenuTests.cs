@@ -8,7 +8,7 @@ public class MenuTests
 	// A save: level 1 won with 3 stars, options as given.
 	static void Boot(int options)
 	{
-		File.WriteAllLines(Host.PrefsPath, new[] { "rms_version=650", "episode=1", "exp=4", "opts=" + options, "level_connectedbuildings=" + (1 | 3 << 1 | 12000 << 4) });
+		File.WriteAllLines(Host.PrefsPath, new[] { "rms_version=" + InfoManager.RMS_VERSION, "episode=1", "exp=4", "opts=" + options, "level_connectedbuildings=" + (1 | 3 << 1 | 12000 << 4) });
 		Host.LoadScene("LevelSelection");
 		Host.Frames(3);
 	}
@@ -48,7 +48,7 @@ public class MenuTests
 	{
 		Play.Reset();
 		string save = Host.PrefsPath;
-		File.WriteAllLines(save, new[] { "rms_version=649", "episode=1", "exp=4", "opts=3", "level_connectedbuildings=" + (1 | 3 << 1 | 12000 << 4) });
+		File.WriteAllLines(save, new[] { "rms_version=" + (InfoManager.RMS_VERSION - 1), "episode=1", "exp=4", "opts=3", "level_connectedbuildings=" + (1 | 3 << 1 | 12000 << 4) });
 		Host.LoadScene("LevelSelection");
 		Host.Frames(3);
 		Assert.Equal(0, InfoManager.GetInstance().GetTopStarScore(0));

@@ -10,7 +10,7 @@ public class PopupTests
 	// A save (level 1 won with 3 stars and 12000 points, music and sound on, English) and more; the menu past its intro.
 	static void Menu(params string[] more)
 	{
-		File.WriteAllLines(Host.PrefsPath, new[] { "rms_version=650", "episode=1", "exp=4", "opts=3", "level_connectedbuildings=" + (1 | 3 << 1 | 12000 << 4) }.Concat(more));
+		File.WriteAllLines(Host.PrefsPath, new[] { "rms_version=" + InfoManager.RMS_VERSION, "episode=1", "exp=4", "opts=3", "level_connectedbuildings=" + (1 | 3 << 1 | 12000 << 4) }.Concat(more));
 		Play.Menu();
 	}
 
@@ -34,10 +34,10 @@ public class PopupTests
 		Assert.True(SfxManager.GetInstance().IsPlaying(SfxManager.Sounds.TS_Menu_YouGotAFriend_1a));
 		Host.Tap("sfxOnOff");
 		Assert.False(SfxManager.GetInstance().Play(SfxManager.Sounds.TS_Button1_1a));
-		for (int i = 1; i <= 9; i++)
+		for (int i = 1; i <= (int)TextsFile.lang.COUNT; i++)
 		{
 			Host.Tap("language");
-			Assert.Equal((TextsFile.lang)(i % 9), TextsFile.GetCurrentLang());
+			Assert.Equal((TextsFile.lang)(i % (int)TextsFile.lang.COUNT), TextsFile.GetCurrentLang());
 			if (i == 1) Assert.Equal("OPTIONEN", GameObject.Find("gui_popup_options").transform.Find("gui_bar_episodename").GetChild(0).name);	// German
 		}
 		Assert.Equal("OPTIONS", GameObject.Find("gui_popup_options").transform.Find("gui_bar_episodename").GetChild(0).name);

@@ -15,7 +15,7 @@ public class SoundTests
 	static void StartLevel1(params string[] more)
 	{
 		Play.Reset();
-		File.WriteAllLines(Host.PrefsPath, new[] { "rms_version=650", "episode=1", "opts=3" }.Concat(more));
+		File.WriteAllLines(Host.PrefsPath, new[] { "rms_version=" + InfoManager.RMS_VERSION, "episode=1", "opts=3" }.Concat(more));
 		Play.StartLevel(1);
 	}
 
@@ -60,7 +60,7 @@ public class SoundTests
 	[InlineData(TextsFile.lang.IT, "_en")]	// Italian has none: English
 	public void VoicesAreInTheChosenLanguageOrInEnglishWhereItHasNone(TextsFile.lang language, string suffix)
 	{
-		StartLevel1("opts=" + (3 | (int)language << 2));
+		StartLevel1("opts=" + (3 | (int)language << (int)InfoManager.OptionsMenu.LANGUAGE));
 		BreakTheTowerAndKillTheAlien();
 		Assert.NotEmpty(Voices());
 		Assert.All(Voices(), v => Assert.EndsWith(suffix, v));

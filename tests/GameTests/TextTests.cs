@@ -66,7 +66,7 @@ public class TextTests
 	public void TheLevelsScoresAndTheCreditsWithTheirLinksLieWithinTheScreenApart()
 	{
 		Play.Reset();
-		File.WriteAllLines(Host.PrefsPath, new[] { "rms_version=650", "episode=1", "exp=4", "opts=3", "level_connectedbuildings=" + (1 | 3 << 1 | 12000 << 4) });
+		File.WriteAllLines(Host.PrefsPath, new[] { "rms_version=" + InfoManager.RMS_VERSION, "episode=1", "exp=4", "opts=3", "level_connectedbuildings=" + (1 | 3 << 1 | 12000 << 4) });
 		Play.StartLevel(1);
 		float[][] hud = new[] { "SCORE", "00000", "HI-SCORE", "12000" }.Select(name => Box(GameObject.Find(name))).ToArray();
 		foreach (float[] box in hud) OnTheScreen(box);

@@ -578,8 +578,8 @@ public class BuzzManager : MonoBehaviour {
                     SlingManager.GetInstance().NegativeSling(true);
                     if (m_PrepareSoundIsPlayed)
                     {
-                        m_PrepareSoundVolume = 0.1f;
-                        m_PrepareSoundVolumeTarget = 0.1f;
+                        m_PrepareSoundVolume = SfxManager.VOLUME_INGAMESFX_PREPARE_LOW;
+                        m_PrepareSoundVolumeTarget = SfxManager.VOLUME_INGAMESFX_PREPARE_LOW;
                         SfxManager.GetInstance().SetVolume(SfxManager.Sounds.TS_BuzzPrepare_1a, m_PrepareSoundVolume);
                     }
                     LocalSetState(State.IDLE_BACK);

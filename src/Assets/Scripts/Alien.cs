@@ -854,7 +854,7 @@ public class Alien : MonoBehaviour
 
                 SfxManager.Sounds soundZ = UnityEngine.Random.value < 0.5f ? SfxManager.Sounds.Footsteps_Sandal_loop :
                                                                              SfxManager.Sounds.Footsteps_Combat_loop;
-                SfxManager.GetInstance().Play( soundZ, 1.0f, UNDER_ATTACK_ANIM_TIME );
+                SfxManager.GetInstance().Play( soundZ, 1.0f, SfxManager.VOLUME_INGAMESFX_ALIEN );
 
                 m_CurrentAnimation = "alien_hitshield";
                 AlienManager.GetInstance().CreateKinematicBarrier( this.transform );
@@ -961,7 +961,7 @@ public class Alien : MonoBehaviour
             Remove();
             m_LastCollision = CollisionState.COL_METAL;
             m_MetalCollision = true;
-            SfxManager.GetInstance().Play( SfxManager.Sounds.TS_AlienSqueak_1a, 1.0f, UNDER_ATTACK_ANIM_TIME );
+            SfxManager.GetInstance().Play( SfxManager.Sounds.TS_AlienSqueak_1a, 1.0f, SfxManager.VOLUME_INGAMESFX_ALIEN );
        }
         else if( colTag == "BallTag" )
         {
@@ -971,7 +971,7 @@ public class Alien : MonoBehaviour
         {
             Remove();
             m_LastCollision = CollisionState.COL_FLOOR;
-            SfxManager.GetInstance().Play( SfxManager.Sounds.TS_AlienSqueak_1a, 1.0f, UNDER_ATTACK_ANIM_TIME );
+            SfxManager.GetInstance().Play( SfxManager.Sounds.TS_AlienSqueak_1a, 1.0f, SfxManager.VOLUME_INGAMESFX_ALIEN );
         }
         else if( m_State == LifeState.STATE_FALLING )  // implosion
         {
@@ -1039,7 +1039,7 @@ public class Alien : MonoBehaviour
     {
         if( !m_AlreadyCounted )
         {
-            ScoreManager.GetInstance().AddPopup( 500, transform.position );
+            ScoreManager.GetInstance().AddPopup( ScoreManager.ALIEN_COST, transform.position );
             StarNotifier( 50 );
             ActionGUIManager.GetInstance().EndAimingTutorial();
             m_AlreadyCounted = true;
@@ -1047,7 +1047,7 @@ public class Alien : MonoBehaviour
             GUI_AlienManager.GetInstance().KillAlien( this.transform.position );
             StarNotifier( 0, true );
             ScoreManager.GetInstance().AddScore( 1, ScoreManager.counter.ALIEN );
-            SfxManager.GetInstance().Play( SfxManager.Sounds.TS_AlienSqueak_1a, 1.0f, UNDER_ATTACK_ANIM_TIME );
+            SfxManager.GetInstance().Play( SfxManager.Sounds.TS_AlienSqueak_1a, 1.0f, SfxManager.VOLUME_INGAMESFX_ALIEN );
             AlienManager.GetInstance().DoRandomVoiceSfx( m_Id );
         }
     }

@@ -84,9 +84,9 @@ public class AlienManager : MonoBehaviour
           break;
       }
 
-      if (costumeIdx >= 4)
+      if (costumeIdx >= (int)Alien.CostumeVariation.Count)
       {
-        costumeIdx = UnityEngine.Random.Range(0, 4);
+        costumeIdx = UnityEngine.Random.Range(0, (int)Alien.CostumeVariation.Count);
       }
     }
     m_KinematicBarrier = new GameObject();

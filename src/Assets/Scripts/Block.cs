@@ -442,7 +442,7 @@ public class Block : MonoBehaviour
                 if (col.collider.tag == "Block_Metal" || col.collider.tag == "GroundTag")
                 {
                 	int lSoundTemporalSeed = Random.Range( 0, 3 );
-                	SfxManager.GetInstance().Play( (SfxManager.Sounds)(59+lSoundTemporalSeed), 1.0f, 0.8f );
+                	SfxManager.GetInstance().Play( (SfxManager.Sounds)((int)SfxManager.Sounds.TS_BuildFall_6a+lSoundTemporalSeed), 1.0f, 0.8f );
                 	
                     m_DeathTimer    = Time.time;
                     m_State         = BlockState.STATE_DEATH_TIMER;
@@ -450,7 +450,7 @@ public class Block : MonoBehaviour
                 else if (col.collider.tag == "Block_Wood")
                 {
                 	int lSoundTemporalSeed = Random.Range( 0, 4 );
-                	SfxManager.GetInstance().Play( (SfxManager.Sounds)(54+lSoundTemporalSeed), 1.0f, 0.8f );
+                	SfxManager.GetInstance().Play( (SfxManager.Sounds)((int)SfxManager.Sounds.TS_BuildFall_1a+lSoundTemporalSeed), 1.0f, 0.8f );
                 }
 	            break;
             default: break;

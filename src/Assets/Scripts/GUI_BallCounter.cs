@@ -662,7 +662,7 @@ public class GUI_BallCounter : MonoBehaviour
 	{
 		for (int _curBall = 0; _curBall < m_BallList.Count; _curBall++)
 		{
-            var _gobj = TextManager.GetInstance().GetWord("+" + 2500, TextManager.TextSkin.F_White, TextManager.Align.ARight, null, 1.0f);
+            var _gobj = TextManager.GetInstance().GetWord("+" + ScoreManager.BALLS_COST, TextManager.TextSkin.F_White, TextManager.Align.ARight, null, 1.0f);
 		    m_BallList[_curBall].m_RewardScore = _gobj;
 			_gobj.transform.position = m_BallList[_curBall].GetMyObject().transform.position + Vector3.left * (_curBall != m_BallList.Count - 1 ? 0.5f : 0.8f);
 			_gobj.transform.localScale = Vector3.one * 3.0f;

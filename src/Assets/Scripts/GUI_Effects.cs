@@ -264,7 +264,7 @@ public class GUI_Effects : MonoBehaviour
 	{
 		float wScaleSlerp = (_deltaTime * 100)/_processTime;
 		float efectPersectageComplete =  1.0099f - 1/(wScaleSlerp +1);
-		float sinVelocity = (6 * 3.1415927f)/_processTime;
+		float sinVelocity = (6 * Mathf.PI)/_processTime;
 		float sinValue = Mathf.Sin(sinVelocity * _deltaTime);
 		float inverseTDelta = (_processTime /(0.001f + _deltaTime)) * 0.05f;
 		return (efectPersectageComplete+ (sinValue * inverseTDelta));

@@ -344,7 +344,7 @@ public class InfoManager : MonoBehaviour
         if (m_HashList == null)
             Init();
 
-        return TextsFile.GetText((StringConst.STR_KEY)(192 + index));
+        return TextsFile.GetText((StringConst.STR_KEY)((int)StringConst.STR_KEY.LEVELN_NAME_0 + index));
     }
 
     public int GetLevelIndex(string name)
@@ -519,7 +519,7 @@ public class InfoManager : MonoBehaviour
 
         m_UsedAllFromCategorie = new System.Collections.Generic.List<bool>();
 
-        for (RewardAnimation.hintState state = RewardAnimation.hintState.THREE_STARS; (int)state < 6; ++state)
+        for (RewardAnimation.hintState state = RewardAnimation.hintState.THREE_STARS; state < RewardAnimation.hintState.RANDOM; ++state)
         {
             m_UsedAllFromCategorie.Add(false);
         }
@@ -1430,8 +1430,8 @@ public class InfoManager : MonoBehaviour
         ScoreT _layer;
         m_ScoreList.TryGetValue(_levelName, out _layer);
 
-        int retVal = _aliens * 500;
-        retVal += (GetBallCount(_levelName, 1) - _layer.m_3StarsBalls) * 2500;
+        int retVal = _aliens * ScoreManager.ALIEN_COST;
+        retVal += (GetBallCount(_levelName, 1) - _layer.m_3StarsBalls) * ScoreManager.BALLS_COST;
         retVal += 15000;
 
         if (_scoore > retVal)
@@ -1503,9 +1503,9 @@ public class InfoManager : MonoBehaviour
     {
         if (_score >= _maxScore * 0.99f)
             return 3;
-        else if (_score >= _aliens * 500 + 5000 + 5000)
+        else if (_score >= _aliens * ScoreManager.ALIEN_COST + ScoreManager.STARS_COST + ScoreManager.STARS_COST)
             return 2;
-        else if (_score >= _aliens * 500)
+        else if (_score >= _aliens * ScoreManager.ALIEN_COST)
             return 1;
         return 0;
     }

@@ -652,8 +652,8 @@ public class RewardAnimation : MonoBehaviour
         GameObject.Destroy(m_ScoreText);
         int aliens = AlienManager.GetInstance().GetSumOfAliens();
 
-        float threeStars = aliens * 500;
-        float twoStars = aliens * 500 + 5000 + 5000;
+        float threeStars = aliens * ScoreManager.ALIEN_COST;
+        float twoStars = aliens * ScoreManager.ALIEN_COST + ScoreManager.STARS_COST + ScoreManager.STARS_COST;
         float oneStar = _maxScore * 0.99f;
 
         float scale1 = 0.0f;

@@ -51,7 +51,7 @@ public class Star : MonoBehaviour {
 		if(tag != "Untagged" && tag != "Particle" && tag != "GroundParticle" && tag != "GroundTag") {
 			InfoManager.GetInstance().AddAchievementValue(Achievments.bigEvent.STAR_COMMAND, 1, false);
 			ScoreManager.GetInstance().AddScore(1, ScoreManager.counter.STARS);
-			ScoreManager.GetInstance().AddPopup(5000, transform.position);
+			ScoreManager.GetInstance().AddPopup(ScoreManager.STARS_COST, transform.position);
 			m_Counted = true;
 			
 			Instantiate((GameObject) Resources.Load("Prefabs/Game_Logic/Effects/FX_StarBlue", typeof(GameObject)), transform.position, Quaternion.identity);

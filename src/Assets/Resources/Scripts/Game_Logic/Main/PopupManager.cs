@@ -608,11 +608,11 @@ public class PopupManager : MonoBehaviour
     private void ShiftLanguage()
     {
         ++m_LangId;
-        if (m_LangId >= 9)
+        if (m_LangId >= (int)TextsFile.lang.COUNT)
         {
             m_LangId = 0;
         }
-        InfoManager.GetInstance().ButtonPressed((InfoManager.ButtonType)(7 + m_LangId));
+        InfoManager.GetInstance().ButtonPressed((InfoManager.ButtonType)((int)InfoManager.ButtonType.OptionsLanguageEnglish + m_LangId));
         InfoManager.GetInstance().SetOption(InfoManager.OptionsMenu.LANGUAGE, m_LangId);
         UpdateOptionWindov(false);
     }
