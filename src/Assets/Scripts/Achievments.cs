@@ -810,15 +810,15 @@ public class Achievments : UnityEngine.MonoBehaviour
         achievement ach = m_Dictionary[bigEvent.PERFECT_ONE];
         if (ach.m_Progres < ach.m_WinTarget)
         {
-            int temp = 0;
+            int perfectLevels = 0;
             for (int i = _episode * 15; i < (_episode + 1) * 15; i ++)
             {
-                temp += InfoManager.GetInstance().GetTopStarScore(i) / 3;
+                perfectLevels += InfoManager.GetInstance().GetTopStarScore(i) / 3;
             }
 
-            if (temp > ach.m_Progres)
+            if (perfectLevels > ach.m_Progres)
             {
-                int add = temp - (int)ach.m_Progres;
+                int add = perfectLevels - (int)ach.m_Progres;
                 AddPoints( bigEvent.PERFECT_ONE, add, false);
             }
         }

@@ -67,8 +67,8 @@ public class ActionGUIItem : MonoBehaviour {
 	// Update is called once per frame
 	void Update ()
 	{
-		float m_RuningVector = BuzzManager.GetInstance().GetRunningSpeed();
-		ApplyRunningVector( m_RuningVector );
+		float runningSpeed = BuzzManager.GetInstance().GetRunningSpeed();
+		ApplyRunningVector( runningSpeed );
 
 		m_TargetScale = m_Selected && m_SelectedEffectTrigged ? Vector3.zero : m_BasicScale * 0.95f;
 
@@ -85,16 +85,16 @@ public class ActionGUIItem : MonoBehaviour {
 
 		m_BuzzRealOffset = m_BuzzActualOffset;
 
-		if( m_RuningVector != 0 ) {
+		if( runningSpeed != 0 ) {
 
-			m_TargetPosition.x -= m_BuzzRealOffset.x * Mathf.Abs( m_RuningVector ) * 0.3f;
-			Vector3 addition = Vector3.down * Mathf.Sin ( m_Index * 3f * (Time.time - m_InterpolationTimeStamp) ) * (m_Index * 0.02f - 0.5f) * 0.1f * Mathf.Abs( m_RuningVector );
+			m_TargetPosition.x -= m_BuzzRealOffset.x * Mathf.Abs( runningSpeed ) * 0.3f;
+			Vector3 addition = Vector3.down * Mathf.Sin ( m_Index * 3f * (Time.time - m_InterpolationTimeStamp) ) * (m_Index * 0.02f - 0.5f) * 0.1f * Mathf.Abs( runningSpeed );
 			m_TargetPosition += addition;
-			addition = Vector3.down * Mathf.Sin ( m_Index * 5.7f * (Time.time - m_InterpolationTimeStamp) ) * (m_Index * 0.005f) * Mathf.Abs( m_RuningVector ) * 0.2f;
+			addition = Vector3.down * Mathf.Sin ( m_Index * 5.7f * (Time.time - m_InterpolationTimeStamp) ) * (m_Index * 0.005f) * Mathf.Abs( runningSpeed ) * 0.2f;
 			m_TargetPosition += addition;
-			addition = Vector3.down * Mathf.Sin ( m_Index * 14.9f * (Time.time - m_InterpolationTimeStamp) ) * (m_Index * 0.007f) * Mathf.Abs( m_RuningVector ) * 0.2f;
+			addition = Vector3.down * Mathf.Sin ( m_Index * 14.9f * (Time.time - m_InterpolationTimeStamp) ) * (m_Index * 0.007f) * Mathf.Abs( runningSpeed ) * 0.2f;
 			m_TargetPosition += addition;
-			addition = Vector3.left * Mathf.Sin ( m_Index * 2f * (Time.time - m_InterpolationTimeStamp) ) * (m_Index * 0.07f) * Mathf.Abs( m_RuningVector ) * 0.2f;
+			addition = Vector3.left * Mathf.Sin ( m_Index * 2f * (Time.time - m_InterpolationTimeStamp) ) * (m_Index * 0.07f) * Mathf.Abs( runningSpeed ) * 0.2f;
 			m_TargetPosition += addition;
 
 		} else {

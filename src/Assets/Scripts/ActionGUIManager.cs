@@ -234,7 +234,7 @@ public class ActionGUIManager : MonoBehaviour {
   {
     Vector3 aTouchPoint = camera.ViewportToWorldPoint(Camera.main.ScreenToViewportPoint(position));
     
-    int n = -1;
+    int nearestIndex = -1;
     float nearest_dist = -1;
     
     foreach(GameObject g in m_ItemList)
@@ -243,16 +243,16 @@ public class ActionGUIManager : MonoBehaviour {
       float dist = (g.transform.position - aTouchPoint).magnitude;
       
       ActionGUIItem item = g.GetComponent<ActionGUIItem>();
-      if ( item.m_Visible && !item.m_Selected && dist < 2.0f && ( n == -1 || dist < nearest_dist ) )
+      if ( item.m_Visible && !item.m_Selected && dist < 2.0f && ( nearestIndex == -1 || dist < nearest_dist ) )
       {
-        n = item.m_Index;
+        nearestIndex = item.m_Index;
         nearest_dist = dist;
       }
     }
     
     for(int i = 0 ; i< m_ItemList.Count ; i ++)
     {
-      if(m_ItemList[i].GetComponent<ActionGUIItem>().m_Index !=  n)
+      if(m_ItemList[i].GetComponent<ActionGUIItem>().m_Index !=  nearestIndex)
         m_ItemList[i].GetComponent<ActionGUIItem>().Hide();
       else
         m_ItemList[i].GetComponent<ActionGUIItem>().Select();

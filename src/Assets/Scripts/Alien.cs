@@ -583,9 +583,9 @@ public class Alien : MonoBehaviour
     // _________________________________________________________________________________________
     void TurnToBuzz()
     {
-        Vector3 littleFairy = BuzzManager.GetInstance().GetPosition() - gameObject.transform.position;
-        littleFairy.y = 0;  // otherwise he will be upside down (underwater)
-        this.transform.rotation = Quaternion.LookRotation( littleFairy );
+        Vector3 toBuzz = BuzzManager.GetInstance().GetPosition() - gameObject.transform.position;
+        toBuzz.y = 0;  // otherwise he will be upside down (underwater)
+        this.transform.rotation = Quaternion.LookRotation( toBuzz );
     }
 
     // _________________________________________________________________________________________
@@ -707,26 +707,26 @@ public class Alien : MonoBehaviour
             }
         }
 
-        Vector3 littleFairyPos = BuzzManager.GetInstance().GetPosition();
+        Vector3 runTarget = BuzzManager.GetInstance().GetPosition();
         if( m_RunRightOrLeft == 0.0f )
         {
-            littleFairyPos.x *= -2.0f;
-            littleFairyPos.z *= -2.0f;
+            runTarget.x *= -2.0f;
+            runTarget.z *= -2.0f;
         }
         else if( m_RunRightOrLeft > 0.0f )
         {
-            float x = littleFairyPos.x;
-            littleFairyPos.x = littleFairyPos.z * 2.0f;
-            littleFairyPos.z = x * -2.0f ;
+            float x = runTarget.x;
+            runTarget.x = runTarget.z * 2.0f;
+            runTarget.z = x * -2.0f ;
         }
         else
         {
-            float x = littleFairyPos.x;
-            littleFairyPos.x = littleFairyPos.z * -2.0f;
-            littleFairyPos.z = x * 2.0f ;
+            float x = runTarget.x;
+            runTarget.x = runTarget.z * -2.0f;
+            runTarget.z = x * 2.0f ;
         }
 
-        Vector3 toTarget = littleFairyPos - this.gameObject.transform.position;
+        Vector3 toTarget = runTarget - this.gameObject.transform.position;
         toTarget.y = 0.0f;
         if( toTarget.x * toTarget.x + toTarget.z * toTarget.z < 1.0f ) // too close - die
         {
@@ -852,9 +852,9 @@ public class Alien : MonoBehaviour
             // _________________________________________________________________________________________
             case LifeState.STATE_HIT_ME:
 
-                SfxManager.Sounds soundZ = UnityEngine.Random.value < 0.5f ? SfxManager.Sounds.Footsteps_Sandal_loop :
+                SfxManager.Sounds footsteps = UnityEngine.Random.value < 0.5f ? SfxManager.Sounds.Footsteps_Sandal_loop :
                                                                              SfxManager.Sounds.Footsteps_Combat_loop;
-                SfxManager.GetInstance().Play( soundZ, 1.0f, SfxManager.VOLUME_INGAMESFX_ALIEN );
+                SfxManager.GetInstance().Play( footsteps, 1.0f, SfxManager.VOLUME_INGAMESFX_ALIEN );
 
                 m_CurrentAnimation = "alien_hitshield";
                 AlienManager.GetInstance().CreateKinematicBarrier( this.transform );

@@ -46,7 +46,7 @@ public class Ball : MonoBehaviour
 	public int m_ActionPhase;
 	private float m_ActionInitTimeStamp;
 	GameObject m_Shadow;
-	Vector3 m_PipeOutDelay = Vector3.zero;
+	Vector3 m_PipeOutPos = Vector3.zero;
 	bool m_DelayedAction;
 	
 	public Ball()
@@ -184,7 +184,7 @@ public class Ball : MonoBehaviour
 		}
 		else
 		{
-			m_PipeOutDelay = transform.position;
+			m_PipeOutPos = transform.position;
 		}
 
 		Vector3 vector = direction.normalized * dynamic_power * force + Vector3.up*0.05f*dynamic_power*force;
@@ -419,14 +419,14 @@ public class Ball : MonoBehaviour
 				return false;
 			}
 			
-			if(m_PipeOutDelay != Vector3.zero)
+			if(m_PipeOutPos != Vector3.zero)
 			{
-				float dist = (m_PipeOutDelay-transform.position).magnitude;
+				float dist = (m_PipeOutPos-transform.position).magnitude;
 
 				if(dist >= 0.12f)
 				{
 					gameObject.collider.enabled = true;
-					m_PipeOutDelay = Vector3.zero;
+					m_PipeOutPos = Vector3.zero;
 				}
 			}
 
@@ -608,10 +608,10 @@ public class Ball : MonoBehaviour
 							}
 						}
 						
-						Train bloque = hits[chosen].collider.gameObject.GetComponent<Train>();
-						if(bloque)
+						Train train = hits[chosen].collider.gameObject.GetComponent<Train>();
+						if(train)
 						{
-							bloque.ShootedBallNotify();
+							train.ShootedBallNotify();
 						}
 					}
 				}

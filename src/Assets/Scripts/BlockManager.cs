@@ -162,9 +162,9 @@ public class BlockManager : MonoBehaviour {
 	
 	public GameObject GetBlock(int blockId) {
 		int id = 0;
-		foreach(GameObject metal in GameObject.FindGameObjectsWithTag("Block_Wood")) {
+		foreach(GameObject wood in GameObject.FindGameObjectsWithTag("Block_Wood")) {
 			if(id++ == blockId)
-				return metal.gameObject;
+				return wood.gameObject;
 		}
 		return null;
 	}

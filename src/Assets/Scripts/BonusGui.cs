@@ -36,10 +36,10 @@ public class BonusGui : MonoBehaviour {
 		else{
 			Destroy(gameObject);
 			
-      InfoManager.BallType e = m_Type!= Block.BlockType.BLOCK_BONUS_BUZZ ? InfoManager.BallType.TYPE_AutoBall:InfoManager.BallType.TYPE_BombBall;
-      if (e == InfoManager.BallType.TYPE_AutoBall)
+      InfoManager.BallType ballType = m_Type!= Block.BlockType.BLOCK_BONUS_BUZZ ? InfoManager.BallType.TYPE_AutoBall:InfoManager.BallType.TYPE_BombBall;
+      if (ballType == InfoManager.BallType.TYPE_AutoBall)
         GUI_BallCounter.GetInstance().AddNewBall(InfoManager.BallType.TYPE_AutoBall,true, Vector3.zero, -1);
-			BuzzManager.GetInstance().SwitchWeapon ( e);
+			BuzzManager.GetInstance().SwitchWeapon ( ballType);
 		}
 	}
 }

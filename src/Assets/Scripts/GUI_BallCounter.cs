@@ -87,8 +87,8 @@ public class GUI_BallCounter : MonoBehaviour
         {
             Active(true);
 		m_PopupBeginTime = Time.time;
-		float iTp = GUI_Effects.PopupScale(Time.time - m_PopupBeginTime, BUI_BALL_POPUP_TIME);
-		m_GuiBall.transform.localScale = Vector3.one * _ballScale * iTp;
+		float popupScale = GUI_Effects.PopupScale(Time.time - m_PopupBeginTime, BUI_BALL_POPUP_TIME);
+		m_GuiBall.transform.localScale = Vector3.one * _ballScale * popupScale;
         }
 
 	public void Update(float _ballScale)
@@ -103,8 +103,8 @@ public class GUI_BallCounter : MonoBehaviour
 			}
 			else
 			{
-				float iTp = GUI_Effects.PopupScale(popup, BUI_BALL_POPUP_TIME);
-				m_GuiBall.transform.localScale = Vector3.one * _ballScale * iTp;
+				float popupScale = GUI_Effects.PopupScale(popup, BUI_BALL_POPUP_TIME);
+				m_GuiBall.transform.localScale = Vector3.one * _ballScale * popupScale;
 			}
 		}
 	}
@@ -190,10 +190,10 @@ public class GUI_BallCounter : MonoBehaviour
 				m_AllUsableBalls = ballsInLevel;
                 for (int i = 0; i < m_AllUsableBalls; i++)
 				{
-					GameObject m_SomeBallBG = (GameObject)Instantiate((GameObject)Resources.Load("Prefabs/Game_Logic/GUI/_GUI_INGAME/ball_background", typeof(GameObject)));
-					m_SomeBallBG.transform.parent = transform;
-					m_SomeBallBG.name = "bg" + System.Convert.ToString(m_AllUsableBalls - i - 1);
-					m_BallBgList.Add(m_SomeBallBG);
+					GameObject ballBg = (GameObject)Instantiate((GameObject)Resources.Load("Prefabs/Game_Logic/GUI/_GUI_INGAME/ball_background", typeof(GameObject)));
+					ballBg.transform.parent = transform;
+					ballBg.name = "bg" + System.Convert.ToString(m_AllUsableBalls - i - 1);
+					m_BallBgList.Add(ballBg);
 				}
                 for (int i = ballsInLevel; i > 0; i--)
 					AddNewBall(InfoManager.GetInstance().GetBallType(Application.loadedLevelName, i - 1), false, Vector3.zero);
@@ -468,7 +468,7 @@ public class GUI_BallCounter : MonoBehaviour
 			return;
 		}
 
-		int helpk = m_BallList[_curBall].m_CartridgeIndex;
+		int cartridgeIndex = m_BallList[_curBall].m_CartridgeIndex;
 		m_BallList[_curBall].Active(false);
 		m_BallList.RemoveAt(_curBall);
 		InfoManager.GetInstance().AddAchievementValue(Achievments.bigEvent.ENDURANCE_BALL, 0.25f, false);

@@ -272,16 +272,16 @@ public class InfoManager : MonoBehaviour
         public int m_SavedValue;
         public System.Collections.Generic.List<BallType> m_Balls;
 
-        public ScoreT(int triCubes, int oneCube, bool unlockDeafult = false)
+        public ScoreT(int threeStarBalls, int oneStarBalls, bool unlockDeafult = false)
         {
-            m_3StarsBalls = triCubes;
+            m_3StarsBalls = threeStarBalls;
             m_TopStarScore = 0;
             m_Index = 0;
             m_IsUnlocked = unlockDeafult;
             m_DeafultUnlocked = unlockDeafult;
             m_HighScoore = 0;
             m_Balls = new System.Collections.Generic.List<BallType>();
-            for (int i = 0; i < oneCube; ++i)
+            for (int i = 0; i < oneStarBalls; ++i)
             {
                 m_Balls.Add(BallType.TYPE_Normal);
             }
@@ -1316,32 +1316,32 @@ public class InfoManager : MonoBehaviour
             return;
         }
 
-        int flag = 0;
+        int savedValue = 0;
 
         for (int i = 0; i < m_HashList.Count; ++i)
         {
             string name = m_HashList[i];
 
-            flag = PlayerSave.GetInt(name);
+            savedValue = PlayerSave.GetInt(name);
              
 
-            if (flag <= 0)
+            if (savedValue <= 0)
                 continue;
 
             ScoreT level = m_ScoreList[name];
 
-            level.m_SavedValue = flag;
+            level.m_SavedValue = savedValue;
 
 
-            level.m_IsUnlocked = (flag & 0x01) == 0x01 || level.m_DeafultUnlocked;
+            level.m_IsUnlocked = (savedValue & 0x01) == 0x01 || level.m_DeafultUnlocked;
 
-            flag >>= 1;
+            savedValue >>= 1;
 
-            level.m_TopStarScore = flag & 0x07;
+            level.m_TopStarScore = savedValue & 0x07;
             curStars += level.m_TopStarScore;
 
-            flag >>= 3;
-            level.m_HighScoore = flag;
+            savedValue >>= 3;
+            level.m_HighScoore = savedValue;
             m_ScoreList[name] = level;
         }
 
@@ -1427,25 +1427,25 @@ public class InfoManager : MonoBehaviour
     //------------------------------------------------------------------------------
     public int SetTopStarScore(string _levelName, int _scoore, int _aliens)
     {
-        ScoreT _layer;
-        m_ScoreList.TryGetValue(_levelName, out _layer);
+        ScoreT level;
+        m_ScoreList.TryGetValue(_levelName, out level);
 
-        int retVal = _aliens * ScoreManager.ALIEN_COST;
-        retVal += (GetBallCount(_levelName, 1) - _layer.m_3StarsBalls) * ScoreManager.BALLS_COST;
-        retVal += 15000;
+        int maxScore = _aliens * ScoreManager.ALIEN_COST;
+        maxScore += (GetBallCount(_levelName, 1) - level.m_3StarsBalls) * ScoreManager.BALLS_COST;
+        maxScore += 15000;
 
-        if (_scoore > retVal)
+        if (_scoore > maxScore)
         {
-            retVal = _scoore;
+            maxScore = _scoore;
         }
 
-        int stars = GetEarnedStars(_scoore, retVal, _aliens);
+        int stars = GetEarnedStars(_scoore, maxScore, _aliens);
         bool newTopStar = false;
         bool newPerfect = false;
 
-        if (_layer.m_TopStarScore < stars)
+        if (level.m_TopStarScore < stars)
         {
-            _layer.m_TopStarScore = stars;
+            level.m_TopStarScore = stars;
             newTopStar = true;
 
             if (stars >= 3)
@@ -1453,31 +1453,31 @@ public class InfoManager : MonoBehaviour
         }
 
         // Level completed
-        if (_layer.m_HighScoore == 0 && m_IsThisLevelRestarted == false)
+        if (level.m_HighScoore == 0 && m_IsThisLevelRestarted == false)
         {
             m_Achievements.AddPoints(Achievments.bigEvent.ORACLE, 1, false);
         }
 
-        if (_layer.m_HighScoore < _scoore)
+        if (level.m_HighScoore < _scoore)
         {
-            ScoreManager.GetInstance().OldHiScore(0, _scoore - _layer.m_HighScoore);
-            _layer.m_HighScoore = _scoore;
+            ScoreManager.GetInstance().OldHiScore(0, _scoore - level.m_HighScoore);
+            level.m_HighScoore = _scoore;
         }
         else
         {
-            ScoreManager.GetInstance().OldHiScore(_layer.m_HighScoore, _scoore - _layer.m_HighScoore);
+            ScoreManager.GetInstance().OldHiScore(level.m_HighScoore, _scoore - level.m_HighScoore);
         }
 
-        m_ScoreList[_levelName] = _layer;
+        m_ScoreList[_levelName] = level;
 
         m_LastScoredLevel = m_ScoreList[_levelName].m_Index;
 
         m_Achievements.CheckLevelsProgress(m_CurrentEpisode);
 
-        int lastLevel = (GetLevelIndex(_levelName) + 1);
-        if (lastLevel < GetLevelsCount())
+        int nextLevel = (GetLevelIndex(_levelName) + 1);
+        if (nextLevel < GetLevelsCount())
         {
-            Unlock(lastLevel);
+            Unlock(nextLevel);
         }
 
         if (newTopStar)
@@ -1494,7 +1494,7 @@ public class InfoManager : MonoBehaviour
 
         Save();
 
-        return retVal;
+        return maxScore;
     }
 
     //------------------------------------------------------------------------------
@@ -1517,8 +1517,8 @@ public class InfoManager : MonoBehaviour
         int all = 0;
         for (int i = 0; i < m_ScoreList.Count; ++i)
         {
-            var preco = m_ScoreList[m_HashList[i]].m_TopStarScore;
-            all += preco <= 3 ? preco : 3;
+            var topStars = m_ScoreList[m_HashList[i]].m_TopStarScore;
+            all += topStars <= 3 ? topStars : 3;
         }
         return all;
     }

@@ -47,8 +47,8 @@ public class IngameTouch : MonoBehaviour {
 
     float GetScreenTouchBuzzDelta(Vector3 position)
     {
-        Vector3 localPosition = Camera.main.WorldToScreenPoint(BuzzManager.GetInstance().GetPosition());
-        return (localPosition - position).magnitude;
+        Vector3 buzzScreenPos = Camera.main.WorldToScreenPoint(BuzzManager.GetInstance().GetPosition());
+        return (buzzScreenPos - position).magnitude;
     }
 
     public bool CancelBuzzBall()

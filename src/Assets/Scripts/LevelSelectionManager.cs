@@ -158,15 +158,15 @@ public class LevelSelectionManager : MonoBehaviour
         m_EpisodeMarker = m_CurrentEpisode = InfoManager.GetInstance().m_CurrentEpisode + 1;
         SetEpisodeTitle(true);
 
-        GameObject l_Where = null;
+        GameObject l_Dot = null;
         int i;
         for (i = 0; i < which.childCount; ++i)
         {
             which.GetChild(i).transform.position = m_GUICamera.ScreenToWorldPoint(new Vector3(InfoManager.GetInstance().GetScreenWidth() * (0.5f + (i - 1) * 0.6f), InfoManager.GetInstance().GetScreenHeight() * 0.5f, 1));
-            l_Where = (GameObject)Instantiate((GameObject)Resources.Load("Prefabs/Game_Logic/GUI/gui_navigatorpoint", typeof(GameObject)));
-            l_Where.name = "gui_slider_dot";
-            l_Where.transform.parent = m_Slider.transform;
-            l_Where.transform.localPosition = Vector3.right * l_Where.renderer.bounds.extents.x * 3f * (float)i;
+            l_Dot = (GameObject)Instantiate((GameObject)Resources.Load("Prefabs/Game_Logic/GUI/gui_navigatorpoint", typeof(GameObject)));
+            l_Dot.name = "gui_slider_dot";
+            l_Dot.transform.parent = m_Slider.transform;
+            l_Dot.transform.localPosition = Vector3.right * l_Dot.renderer.bounds.extents.x * 3f * (float)i;
         }
 
         m_EpisodesDeltaWidth = Mathf.Abs((which.GetChild(0).transform.position.x - which.GetChild(1).transform.position.x) / Mathf.PI);
@@ -338,13 +338,13 @@ public class LevelSelectionManager : MonoBehaviour
             m_GUIMenu = new GameObject("#Gui_menu");
             m_GUIMenu.transform.position = m_GUICamera.transform.position + Vector3.forward;
 
-            GameObject l_CloudsLayerA = (GameObject)Instantiate(Resources.Load("Prefabs/Game_Logic/GUI/_GUI_MENU/gui_menuOptions", typeof(GameObject)));
-            l_CloudsLayerA.name = "menuOptions";
-            l_CloudsLayerA.transform.parent = m_GUIMenu.transform;
+            GameObject l_MenuOptions = (GameObject)Instantiate(Resources.Load("Prefabs/Game_Logic/GUI/_GUI_MENU/gui_menuOptions", typeof(GameObject)));
+            l_MenuOptions.name = "menuOptions";
+            l_MenuOptions.transform.parent = m_GUIMenu.transform;
 
-            GameObject l_CloudsLayerA3 = (GameObject)Instantiate(Resources.Load("Prefabs/Game_Logic/GUI/_GUI_MENU/gui_menuAchievemts", typeof(GameObject)));
-            l_CloudsLayerA3.name = "achievemts";
-            l_CloudsLayerA3.transform.parent = m_GUIMenu.transform;
+            GameObject l_MenuAchievements = (GameObject)Instantiate(Resources.Load("Prefabs/Game_Logic/GUI/_GUI_MENU/gui_menuAchievemts", typeof(GameObject)));
+            l_MenuAchievements.name = "achievemts";
+            l_MenuAchievements.transform.parent = m_GUIMenu.transform;
 
             m_GUIMenu.transform.parent = this.gameObject.transform;
 
@@ -365,16 +365,16 @@ public class LevelSelectionManager : MonoBehaviour
 
             m_GUICamera.transform.position = m_ActualEpisodesPosition;
 
-            Transform l_Episodes1 = transform.FindChild("GUI_LevelSelect").Find("_gui_episodes_back");
-            Transform l_Episodes2 = transform.FindChild("GUI_LevelSelect").Find("_gui_bar_stars");
+            Transform l_BackButton = transform.FindChild("GUI_LevelSelect").Find("_gui_episodes_back");
+            Transform l_StarsBar = transform.FindChild("GUI_LevelSelect").Find("_gui_bar_stars");
 
-            l_Episodes1.localScale = Vector3.one * 12f;
+            l_BackButton.localScale = Vector3.one * 12f;
 
             transform.FindChild("GUI_LevelSelect").transform.position = m_GUICamera.transform.position + Vector3.forward;
 
-            l_Episodes1.position = m_GUICamera.ScreenToWorldPoint(new Vector3(0f, 0f, 0f)) + Vector3.right * l_Episodes1.renderer.bounds.extents.x + Vector3.down * l_Episodes1.renderer.bounds.extents.y;
+            l_BackButton.position = m_GUICamera.ScreenToWorldPoint(new Vector3(0f, 0f, 0f)) + Vector3.right * l_BackButton.renderer.bounds.extents.x + Vector3.down * l_BackButton.renderer.bounds.extents.y;
 
-            l_Episodes2.position = m_GUICamera.ScreenToWorldPoint(new Vector3(InfoManager.GetInstance().GetScreenWidth(), -InfoManager.GetInstance().GetScreenHeight(), 0f)) + Vector3.left * l_Episodes2.renderer.bounds.extents.x + Vector3.up * l_Episodes2.renderer.bounds.extents.y;
+            l_StarsBar.position = m_GUICamera.ScreenToWorldPoint(new Vector3(InfoManager.GetInstance().GetScreenWidth(), -InfoManager.GetInstance().GetScreenHeight(), 0f)) + Vector3.left * l_StarsBar.renderer.bounds.extents.x + Vector3.up * l_StarsBar.renderer.bounds.extents.y;
 
             LockUnlockEpisodes();
 
@@ -462,20 +462,20 @@ public class LevelSelectionManager : MonoBehaviour
 
         // Redo the cornes positioning 
 
-        Transform l_Episodes1 = transform.FindChild("GUI_LevelSelect").Find("_gui_episodes_back");
-        Transform l_Episodes2 = transform.FindChild("GUI_LevelSelect").Find("_gui_bar_stars");
+        Transform l_BackButton = transform.FindChild("GUI_LevelSelect").Find("_gui_episodes_back");
+        Transform l_StarsBar = transform.FindChild("GUI_LevelSelect").Find("_gui_bar_stars");
 
-        if (l_Episodes1 && l_Episodes2)
+        if (l_BackButton && l_StarsBar)
         {
-            Vector3 l_Up = (l_Episodes1.transform.position);
-            Vector3 l_UpDest = m_GUICamera.ScreenToWorldPoint(new Vector3(0f, 0f, 0f)) + Vector3.right * l_Episodes1.renderer.bounds.extents.x;
+            Vector3 l_Up = (l_BackButton.transform.position);
+            Vector3 l_UpDest = m_GUICamera.ScreenToWorldPoint(new Vector3(0f, 0f, 0f)) + Vector3.right * l_BackButton.renderer.bounds.extents.x;
             l_Up.x = l_UpDest.x;
-            l_Episodes1.transform.position = l_Up;
+            l_BackButton.transform.position = l_Up;
 
-            l_Up = l_Episodes2.transform.position;
-            l_UpDest = m_GUICamera.ScreenToWorldPoint(new Vector3(InfoManager.GetInstance().GetScreenWidth(), -InfoManager.GetInstance().GetScreenHeight(), 0f)) + Vector3.left * l_Episodes2.renderer.bounds.extents.x;
+            l_Up = l_StarsBar.transform.position;
+            l_UpDest = m_GUICamera.ScreenToWorldPoint(new Vector3(InfoManager.GetInstance().GetScreenWidth(), -InfoManager.GetInstance().GetScreenHeight(), 0f)) + Vector3.left * l_StarsBar.renderer.bounds.extents.x;
             l_Up.x = l_UpDest.x;
-            l_Episodes2.position = l_Up;
+            l_StarsBar.position = l_Up;
         }
 
         SetGuiFixButtonsPos();
@@ -485,11 +485,11 @@ public class LevelSelectionManager : MonoBehaviour
     {
         if (m_GUIMenu.transform.FindChild("menuOptions"))
         {
-            GameObject CloudsLayerA = m_GUIMenu.transform.FindChild("menuOptions").gameObject;
-            CloudsLayerA.transform.position = m_GUICamera.ScreenToWorldPoint(new Vector3(InfoManager.GetInstance().GetScreenWidth(), InfoManager.GetInstance().GetScreenHeight(), 0f)) - CloudsLayerA.renderer.bounds.extents - Vector3.forward * 1.5f;
+            GameObject menuOptions = m_GUIMenu.transform.FindChild("menuOptions").gameObject;
+            menuOptions.transform.position = m_GUICamera.ScreenToWorldPoint(new Vector3(InfoManager.GetInstance().GetScreenWidth(), InfoManager.GetInstance().GetScreenHeight(), 0f)) - menuOptions.renderer.bounds.extents - Vector3.forward * 1.5f;
 
-            GameObject CloudsLayerA3 = m_GUIMenu.transform.FindChild("achievemts").gameObject;
-            CloudsLayerA3.transform.position = m_GUICamera.ScreenToWorldPoint(new Vector3(InfoManager.GetInstance().GetScreenWidth(), InfoManager.GetInstance().GetScreenHeight(), 0f)) + Vector3.left * CloudsLayerA3.renderer.bounds.extents.x * 2 - CloudsLayerA.renderer.bounds.extents - Vector3.forward * 1.5f;
+            GameObject menuAchievements = m_GUIMenu.transform.FindChild("achievemts").gameObject;
+            menuAchievements.transform.position = m_GUICamera.ScreenToWorldPoint(new Vector3(InfoManager.GetInstance().GetScreenWidth(), InfoManager.GetInstance().GetScreenHeight(), 0f)) + Vector3.left * menuAchievements.renderer.bounds.extents.x * 2 - menuOptions.renderer.bounds.extents - Vector3.forward * 1.5f;
         
         }
     }

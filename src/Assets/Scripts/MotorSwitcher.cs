@@ -29,13 +29,13 @@ public class MotorSwitcher : MonoBehaviour
 
     void SwitchThemAll()
     {
-        GameObject temp;
+        GameObject parentObject;
         MotorSwitcher switcher;
 
-        temp = this.transform.parent.gameObject;
-        for (int i = 0; i < temp.transform.childCount; ++i)
+        parentObject = this.transform.parent.gameObject;
+        for (int i = 0; i < parentObject.transform.childCount; ++i)
         {
-            switcher = temp.transform.GetChild(i).GetComponent<MotorSwitcher>();
+            switcher = parentObject.transform.GetChild(i).GetComponent<MotorSwitcher>();
             if(switcher)
                 switcher.SwitchMe();
         }

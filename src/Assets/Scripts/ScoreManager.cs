@@ -556,9 +556,9 @@ public class ScoreManager : MonoBehaviour {
         DestroyTag("VisualStatic");
         DestroyTag("Block_DynWood");        
         
-        GameObject [] was = GameObject.FindGameObjectsWithTag("Collectible");
+        GameObject [] collectibles = GameObject.FindGameObjectsWithTag("Collectible");
         
-        foreach(GameObject o in was)
+        foreach(GameObject o in collectibles)
         {
             // Collectibles are childs of the star, take the star
             if (o.name == "IngameStar" && o.transform.parent != null && o.transform.parent.name == "IngameStar")
@@ -930,17 +930,17 @@ public class ScoreManager : MonoBehaviour {
 #region ingame_score_screen
     public void AddPopup(int val, Vector3 pos)
     {
-        GameObject va = TextManager.GetInstance().GetWord(
+        GameObject popupText = TextManager.GetInstance().GetWord(
                     "" + val, TextManager.TextSkin.F_White,
                    TextManager.Align.ACenter,
                     Resources.Load("Prefabs/Game_Logic/Materials/gui_alphabetAlphaBig", typeof(Material)) as Material, 1.0f);
 
-        va.transform.localScale = Vector3.one * (1.0f + 0.00001f * val);
+        popupText.transform.localScale = Vector3.one * (1.0f + 0.00001f * val);
        
        
-        va.transform.position = ActionGUIManager.GetInstance().camera.ViewportToWorldPoint(
+        popupText.transform.position = ActionGUIManager.GetInstance().camera.ViewportToWorldPoint(
             Camera.main.WorldToViewportPoint(pos));
-        m_PopupScore.Add(new PopupScore(va, val));
+        m_PopupScore.Add(new PopupScore(popupText, val));
 
     }
 

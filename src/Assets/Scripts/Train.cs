@@ -73,10 +73,10 @@ public class Train : MonoBehaviour
 		}
 		UpdateSfx();
 
-		if (m_SetTrainToKinematic > 0 && m_SetTrainToKinematic < Time.time)
+		if (m_KinematicReleaseTime > 0 && m_KinematicReleaseTime < Time.time)
 		{
-			isKinematic(gameObject.transform, false);
-			m_SetTrainToKinematic = 0;
+			SetKinematic(gameObject.transform, false);
+			m_KinematicReleaseTime = 0;
 		}
 	}
 
@@ -100,23 +100,23 @@ public class Train : MonoBehaviour
 		}
 	}
 
-	float m_SetTrainToKinematic = 0;
+	float m_KinematicReleaseTime = 0;
 	public void Freez(bool stop)
 	{
 		m_StopTimeEnd = Time.time + STOP_TIME-0.1f;
-		isKinematic( gameObject.transform, true);
+		SetKinematic( gameObject.transform, true);
 	}
 
-	void isKinematic ( Transform trans, bool isIt)
+	void SetKinematic ( Transform trans, bool isIt)
 	{
 		for (int i = 0; i < trans.childCount; i++)
 		{
-			isKinematic(trans.GetChild(i), isIt);
+			SetKinematic(trans.GetChild(i), isIt);
 		}
 		if ( trans.rigidbody)
 			trans.rigidbody.isKinematic = isIt;
 		if ( isIt)
-			m_SetTrainToKinematic = Time.time + 0.2f;
+			m_KinematicReleaseTime = Time.time + 0.2f;
 
 	}
 	void	ApplyCollisionToMachine ()
@@ -151,11 +151,11 @@ public class Train : MonoBehaviour
 			}
 		}
 
-		isKinematic(gameObject.transform, true);
+		SetKinematic(gameObject.transform, true);
 	}
 	void	RestartInlineTrain ()
 	{
-		isKinematic(gameObject.transform, false);
+		SetKinematic(gameObject.transform, false);
 
 		if ( m_IsVagon) return;
 

@@ -31,7 +31,7 @@ public class RewardAnimation : MonoBehaviour
     bool m_IsBuzzFinalVoicePlayed;
     float m_BuzzFinalAnimBeginTime;
 
-    float m_hintDeltaTime;
+    float m_HintShowTime;
 
     List<GameObject> m_AchiementPopupList;
     float m_AchievementPopupShiftTime;
@@ -170,10 +170,10 @@ public class RewardAnimation : MonoBehaviour
 
     public void UpdateAlienHintAndAchievementShow()
     {
-        if (m_hintDeltaTime > 0.0f && m_hintDeltaTime < Time.time)
+        if (m_HintShowTime > 0.0f && m_HintShowTime < Time.time)
         {
             InitAlienHint(true);
-            m_hintDeltaTime = -1.0f;
+            m_HintShowTime = -1.0f;
         }
 
         if (m_AchievementShowTime > 0.0f)
@@ -196,7 +196,7 @@ public class RewardAnimation : MonoBehaviour
 
     public void setHintDeltaTime(float _deltaTime)
     {
-        m_hintDeltaTime = Time.time + _deltaTime;
+        m_HintShowTime = Time.time + _deltaTime;
     }
 
     public GameObject InitAlienHint(bool _bubble)
@@ -567,9 +567,9 @@ public class RewardAnimation : MonoBehaviour
             m_AchPopupTargetY = float.MaxValue;
         }
 
-        float resolution = InfoManager.GetInstance().GetScreenWidth() / InfoManager.GetInstance().GetScreenHeight();
+        float aspectRatio = InfoManager.GetInstance().GetScreenWidth() / InfoManager.GetInstance().GetScreenHeight();
 
-        if (resolution < 1.35f)
+        if (aspectRatio < 1.35f)
         {
             achievement.transform.localScale = new Vector3(7.5f, 8.0f, 8.0f);
         }
@@ -652,28 +652,28 @@ public class RewardAnimation : MonoBehaviour
         GameObject.Destroy(m_ScoreText);
         int aliens = AlienManager.GetInstance().GetSumOfAliens();
 
-        float threeStars = aliens * ScoreManager.ALIEN_COST;
-        float twoStars = aliens * ScoreManager.ALIEN_COST + ScoreManager.STARS_COST + ScoreManager.STARS_COST;
-        float oneStar = _maxScore * 0.99f;
+        float oneStarScore = aliens * ScoreManager.ALIEN_COST;
+        float twoStarsScore = aliens * ScoreManager.ALIEN_COST + ScoreManager.STARS_COST + ScoreManager.STARS_COST;
+        float threeStarsScore = _maxScore * 0.99f;
 
         float scale1 = 0.0f;
 
         switch (m_RewardStars)
         {
             case 0:
-                m_CurrentScore += threeStars * 0.05f;
-                scale1 = m_CurrentScore / (threeStars * 3.0f);
+                m_CurrentScore += oneStarScore * 0.05f;
+                scale1 = m_CurrentScore / (oneStarScore * 3.0f);
                 break;
             case 1:
-                m_CurrentScore += (twoStars - threeStars) * 0.05f;
-                scale1 = 0.33333334f + (m_CurrentScore - threeStars) / ((twoStars - threeStars) * 3.0f);
+                m_CurrentScore += (twoStarsScore - oneStarScore) * 0.05f;
+                scale1 = 0.33333334f + (m_CurrentScore - oneStarScore) / ((twoStarsScore - oneStarScore) * 3.0f);
                 break;
             case 2:
-                m_CurrentScore += (oneStar - twoStars) * 0.05f;
-                scale1 = 0.6666667f + (m_CurrentScore - twoStars) / ((oneStar - twoStars) * 3.0f);
+                m_CurrentScore += (threeStarsScore - twoStarsScore) * 0.05f;
+                scale1 = 0.6666667f + (m_CurrentScore - twoStarsScore) / ((threeStarsScore - twoStarsScore) * 3.0f);
                 break;
             case 3:
-                m_CurrentScore += (oneStar - twoStars) * 0.05f;
+                m_CurrentScore += (threeStarsScore - twoStarsScore) * 0.05f;
                 scale1 = 1.0f;
                 break;
         }
@@ -697,22 +697,22 @@ public class RewardAnimation : MonoBehaviour
             switch (m_RewardStars)
             {
                 case 0:
-                    m_CurrentScore += threeStars * 0.05f;
+                    m_CurrentScore += oneStarScore * 0.05f;
                     break;
                 case 1:
                     InfoManager.GetInstance().SetVisibility(_shield.FindChild("Star_A").transform, true);
                     GUI_Effects.AddPoingEfect(_shield.FindChild("Star_A").transform, 0.73f, 1.0f);
-                    m_CurrentScore += (twoStars - threeStars) * 0.05f;
+                    m_CurrentScore += (twoStarsScore - oneStarScore) * 0.05f;
                     break;
                 case 2:
                     InfoManager.GetInstance().SetVisibility(_shield.FindChild("Star_B").transform, true);
                     GUI_Effects.AddPoingEfect(_shield.FindChild("Star_B").transform, 0.73f, 1.0f);
-                    m_CurrentScore += (oneStar - twoStars) * 0.05f;
+                    m_CurrentScore += (threeStarsScore - twoStarsScore) * 0.05f;
                     break;
                 case 3:
                     InfoManager.GetInstance().SetVisibility(_shield.FindChild("Star_C").transform, true);
                     GUI_Effects.AddPoingEfect(_shield.FindChild("Star_C").transform, 0.73f, 1.0f);
-                    m_CurrentScore += (oneStar - twoStars) * 0.05f;
+                    m_CurrentScore += (threeStarsScore - twoStarsScore) * 0.05f;
                     break;
             }
 

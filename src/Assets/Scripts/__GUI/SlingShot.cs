@@ -329,10 +329,10 @@ public class SlingShot : MonoBehaviour {
 			m_ScreenArrowList[index].transform.position = Camera.main.ScreenToWorldPoint(lastPos) + Camera.main.transform.forward * 0.001f * index;
 			m_ScreenArrowList[index].transform.rotation = Camera.main.transform.rotation * Quaternion.AngleAxis(180.0f, Vector3.up) * (Quaternion.AngleAxis(90.0f, Vector3.forward));
 
-			Vector3 differenceDerpha = lastLastPos - lastPos;
-			float angleDerpha = Mathf.Atan2(differenceDerpha.y, differenceDerpha.x);
+			Vector3 segmentDelta = lastLastPos - lastPos;
+			float segmentAngle = Mathf.Atan2(segmentDelta.y, segmentDelta.x);
 
-			rotation = Quaternion.AngleAxis(-(angleDerpha * 180.0f / Mathf.PI), Vector3.forward);
+			rotation = Quaternion.AngleAxis(-(segmentAngle * 180.0f / Mathf.PI), Vector3.forward);
 			m_ScreenArrowList[index].transform.rotation *= rotation;
 
 			m_ScreenArrowList[index].transform.localScale = new Vector3((0.1f + (1.0f - index / arrowPoolSize) * 0.2f) * 1.0f,
@@ -379,28 +379,28 @@ public class SlingShot : MonoBehaviour {
 				else {
 					if(BuzzManager.GetInstance().m_UsedWeapon == InfoManager.BallType.TYPE_Laser
 					&& m_TargetBlock != null) {
-						float distToZero = float.MaxValue;
+						float nearestMetalDistance = float.MaxValue;
 
 						m_AllRayLaserResult = Physics.RaycastAll(m_SlingRays[1]);
 						Debug.Log("ALL RAY TEST COUNT: " + m_AllRayLaserResult.Length);
 						foreach(RaycastHit hit in m_AllRayLaserResult) {
-							Block block1 = hit.collider.gameObject.GetComponent<Block>();
-							if(block1) {
-								if(block1.collider.tag == "Block_Metal"
-								|| block1.collider.tag == "Block_MetalDynamic"
-								|| block1.collider.tag == "Block_Accelerated") {
-									float tempDist = block1.GetBuzzDistance();
-									if(tempDist < distToZero) {
-										distToZero = tempDist;
+							Block block = hit.collider.gameObject.GetComponent<Block>();
+							if(block) {
+								if(block.collider.tag == "Block_Metal"
+								|| block.collider.tag == "Block_MetalDynamic"
+								|| block.collider.tag == "Block_Accelerated") {
+									float tempDist = block.GetBuzzDistance();
+									if(tempDist < nearestMetalDistance) {
+										nearestMetalDistance = tempDist;
 									}
 								}
 							}
 						}
 
 						foreach(RaycastHit hit in m_AllRayLaserResult) {
-							Block block1 = hit.collider.gameObject.GetComponent<Block>();
-							if(block1) {
-								block1.KillIfBuzzDistanceLessThan(distToZero);
+							Block block = hit.collider.gameObject.GetComponent<Block>();
+							if(block) {
+								block.KillIfBuzzDistanceLessThan(nearestMetalDistance);
 							}
 						}
 					}

@@ -49,11 +49,11 @@ public class LoadingScreenManager : MonoBehaviour
 	{
 		if (LoadingScreenManager.m_Singleton == null)
 		{
-			GameObject gameObject = (GameObject)UnityEngine.Object.Instantiate((GameObject)Resources.Load("Prefabs/Game_Logic/_LoadingScreen", typeof(GameObject)));
-			gameObject.transform.Find("Buzz").Find("Buzznew").renderer.enabled = false;
-			LoadingScreenManager.m_Singleton = gameObject.GetComponent<LoadingScreenManager>();
-			InfoManager.GetInstance().SetVisibility(gameObject.transform.Find("animEnvelope").Find("gui_loading"), false);
-			UnityEngine.Object.DontDestroyOnLoad(gameObject);
+			GameObject loadingScreen = (GameObject)UnityEngine.Object.Instantiate((GameObject)Resources.Load("Prefabs/Game_Logic/_LoadingScreen", typeof(GameObject)));
+			loadingScreen.transform.Find("Buzz").Find("Buzznew").renderer.enabled = false;
+			LoadingScreenManager.m_Singleton = loadingScreen.GetComponent<LoadingScreenManager>();
+			InfoManager.GetInstance().SetVisibility(loadingScreen.transform.Find("animEnvelope").Find("gui_loading"), false);
+			UnityEngine.Object.DontDestroyOnLoad(loadingScreen);
 		}
 		return LoadingScreenManager.m_Singleton;
 	}
@@ -79,9 +79,9 @@ public class LoadingScreenManager : MonoBehaviour
 		base.transform.parent = newCamObject.transform;
 		this.m_OrthoCam = newCamObject;
 		base.transform.localPosition = Vector3.back * 20f;
-		Vector3 vector = this.m_OrthoCam.camera.ScreenToWorldPoint(Vector3.right * (InfoManager.GetInstance().GetScreenWidth() - 15f) + Vector3.up * 15f) - Vector3.right * base.gameObject.transform.Find("Buzz").Find("Buzznew").renderer.bounds.extents.x * 1.5f;
-		vector.z = -35f;
-		base.gameObject.transform.Find("Buzz").transform.position = vector;
+		Vector3 buzzPos = this.m_OrthoCam.camera.ScreenToWorldPoint(Vector3.right * (InfoManager.GetInstance().GetScreenWidth() - 15f) + Vector3.up * 15f) - Vector3.right * base.gameObject.transform.Find("Buzz").Find("Buzznew").renderer.bounds.extents.x * 1.5f;
+		buzzPos.z = -35f;
+		base.gameObject.transform.Find("Buzz").transform.position = buzzPos;
 	}
 
 	public void DropInstance()
@@ -260,10 +260,10 @@ public class LoadingScreenManager : MonoBehaviour
 									{
 										this.m_FadeStar.rotation = Quaternion.AngleAxis(360f * Time.time / Time.timeScale, Vector3.forward) * Quaternion.AngleAxis(180f, Vector3.up);
 										this.m_FadeStar.localScale = new Vector3(1f, 1f, 0f) * 100f * (Time.time - this.m_InitTime) / Time.timeScale;
-										Color color2 = base.transform.Find("Buzz").Find("Buzznew").renderer.material.color;
-										color2.a = (Time.time - this.m_InitTime) * 3.5f;
-										base.transform.Find("Buzz").Find("Buzznew").renderer.materials[0].SetColor("_Color", color2);
-										base.transform.Find("Buzz").Find("Buzznew").renderer.materials[1].SetColor("_Color", color2);
+										Color color = base.transform.Find("Buzz").Find("Buzznew").renderer.material.color;
+										color.a = (Time.time - this.m_InitTime) * 3.5f;
+										base.transform.Find("Buzz").Find("Buzznew").renderer.materials[0].SetColor("_Color", color);
+										base.transform.Find("Buzz").Find("Buzznew").renderer.materials[1].SetColor("_Color", color);
 										base.transform.Find("Buzz").animation["running"].speed = 1f / Time.timeScale * 0.65f;
 									}
 								}

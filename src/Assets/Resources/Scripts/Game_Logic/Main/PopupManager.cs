@@ -19,7 +19,7 @@ public class PopupManager : MonoBehaviour
     private static PopupManager m_Singleton         = null;
     private static GameObject   m_GameObject        = null;
     private bool                m_Initialized       = false;
-    private PopupWindow         m_BackupButton      = PopupWindow.NO_WINDOW;
+    private PopupWindow         m_BackupWindow      = PopupWindow.NO_WINDOW;
     private Main.WEB            m_GoToWebPage       = Main.WEB.NONE;
     private List<DelayedPopups> m_PopupList;
     private GameObject          m_PopupWindow;  // Not NULL when a popup is up
@@ -163,7 +163,7 @@ public class PopupManager : MonoBehaviour
 		{
 			Destroy(m_PopupWindow);
 		}
-        m_BackupButton = backup;
+        m_BackupWindow = backup;
 
         switch ( theme )
         {
@@ -311,56 +311,56 @@ public class PopupManager : MonoBehaviour
         visPos.z = -3.0f;
         popup.transform.position = visPos;
         popup.transform.FindChild("_DimmScreen").transform.localPosition = new Vector3(0, 0, 0.01f);
-        GameObject productText;
+        GameObject titleText;
         if (_AutoFormat == true)
         {
-            productText = TextManager.GetInstance().GetWord(title, TextManager.TextSkin.F_Normal, TextManager.Align.ALeft);
+            titleText = TextManager.GetInstance().GetWord(title, TextManager.TextSkin.F_Normal, TextManager.Align.ALeft);
         }
         else
         {
-            productText = TextManager.GetInstance().GetWord(title, TextManager.TextSkin.F_Normal, TextManager.Align.ACenter);
+            titleText = TextManager.GetInstance().GetWord(title, TextManager.TextSkin.F_Normal, TextManager.Align.ACenter);
         }
         
-        productText.name = "Title";
-        productText.transform.parent = popup.transform.FindChild("desk").transform;
-        productText.transform.localScale = Vector3.one*0.28f;
+        titleText.name = "Title";
+        titleText.transform.parent = popup.transform.FindChild("desk").transform;
+        titleText.transform.localScale = Vector3.one*0.28f;
 
         if (_AutoFormat == true)
         {
             // 0.9f --> 90% of the parnet
-            TextManager.GetInstance().Wrapper(productText, popup.transform.FindChild("desk").transform.FindChild("mid").renderer.bounds.extents.x * 0.9f, TextManager.Align.ACenter, 0.9f);
-            productText.transform.localPosition = popup.transform.FindChild("desk").transform.FindChild("mid").transform.localPosition + (Vector3.forward * 0.2f) + (Vector3.up * (productText.GetComponent<Boundary>().extents.y * 1.0f));
+            TextManager.GetInstance().Wrapper(titleText, popup.transform.FindChild("desk").transform.FindChild("mid").renderer.bounds.extents.x * 0.9f, TextManager.Align.ACenter, 0.9f);
+            titleText.transform.localPosition = popup.transform.FindChild("desk").transform.FindChild("mid").transform.localPosition + (Vector3.forward * 0.2f) + (Vector3.up * (titleText.GetComponent<Boundary>().extents.y * 1.0f));
         }
         else
         {
-			productText.transform.localPosition = popup.transform.FindChild("desk").transform.FindChild("mid").transform.localPosition + new Vector3(0, 0.15f, 0.01f);
+			titleText.transform.localPosition = popup.transform.FindChild("desk").transform.FindChild("mid").transform.localPosition + new Vector3(0, 0.15f, 0.01f);
         }
         if ( confirm != null || confirmId != StringConst.STR_KEY.EMPTY )
         {
             string add = ( confirmId == StringConst.STR_KEY.EMPTY ) ? confirm : TextsFile.GetText(confirmId);
             StringConst.STR_KEY back = (confirmId == StringConst.STR_KEY.YES) ? StringConst.STR_KEY.NO : StringConst.STR_KEY.BACK;
-            GameObject getCoin = TextManager.GetInstance().GetWord(add, TextManager.TextSkin.F_Blue, TextManager.Align.ACenter);
-            getCoin.name = "GET";
-            getCoin.transform.parent = popup.transform;
+            GameObject confirmText = TextManager.GetInstance().GetWord(add, TextManager.TextSkin.F_Blue, TextManager.Align.ACenter);
+            confirmText.name = "GET";
+            confirmText.transform.parent = popup.transform;
 
-			float scale = 0.5f / getCoin.GetComponent<Boundary>().extents.y;
+			float scale = 0.5f / confirmText.GetComponent<Boundary>().extents.y;
 			
-			if (scale * getCoin.GetComponent<Boundary>().extents.x > 2.7f)
+			if (scale * confirmText.GetComponent<Boundary>().extents.x > 2.7f)
 			{
-				scale = 2.7f / getCoin.GetComponent<Boundary>().extents.x;
+				scale = 2.7f / confirmText.GetComponent<Boundary>().extents.x;
 			}
 
 			if (scale > 2f)
 			{
 				scale = 2f;
 			}
-            getCoin.transform.localScale = Vector3.one * scale;
+            confirmText.transform.localScale = Vector3.one * scale;
             
-            getCoin.transform.parent = getCoin.transform.parent.Find("confirm").transform;
-            getCoin.transform.localPosition = new Vector3(-0.01f, 0f, 0.01f);
+            confirmText.transform.parent = confirmText.transform.parent.Find("confirm").transform;
+            confirmText.transform.localPosition = new Vector3(-0.01f, 0f, 0.01f);
 
             SetBackButton(back, popup);
-            productText.transform.localScale = Vector3.one * 0.25f;
+            titleText.transform.localScale = Vector3.one * 0.25f;
         }
         else
         {
@@ -432,7 +432,7 @@ public class PopupManager : MonoBehaviour
                 switch ( m_CurrentWindow )
                 {
                     case PopupWindow.NO_COINS:
-                        CreateWindow(PopupWindow.BUY_COINS, m_BackupButton);
+                        CreateWindow(PopupWindow.BUY_COINS, m_BackupWindow);
                     break;
 
                     case PopupWindow.UNLOCK_EP_COMING_SOON:
@@ -440,7 +440,7 @@ public class PopupManager : MonoBehaviour
                     break;
 
                     case PopupWindow.EXIT_APP_TO_WEB:
-                        DismissCurrentPopup(m_BackupButton == PopupWindow.CREDITS_AND_PRIVACY);
+                        DismissCurrentPopup(m_BackupWindow == PopupWindow.CREDITS_AND_PRIVACY);
                     break;
 
                     case PopupWindow.EPISODE1_END:
@@ -638,9 +638,9 @@ public class PopupManager : MonoBehaviour
 
         DestroyPopup(PopupWindow.NO_WINDOW);
         m_CurrentWindow = PopupWindow.NO_WINDOW;
-        if (backButon == true && m_BackupButton != PopupWindow.NO_WINDOW)
+        if (backButon == true && m_BackupWindow != PopupWindow.NO_WINDOW)
         {
-            type = m_BackupButton;
+            type = m_BackupWindow;
             switch ( type )
             {
                 case PopupWindow.MENU_OPTIONS:
@@ -708,8 +708,8 @@ public class PopupManager : MonoBehaviour
         
         GameObject bottomPanel = popup.transform.FindChild("gui_panel_bottom").gameObject;
         visPos = orthoCamera.ScreenToWorldPoint(new Vector3(InfoManager.GetInstance().GetScreenWidth() * 0.5f, 0, 0));
-        Vector3 vel = bottomPanel.renderer.bounds.extents * 2.0f;
-        visPos.y -= vel.y * 0.25f;
+        Vector3 size = bottomPanel.renderer.bounds.extents * 2.0f;
+        visPos.y -= size.y * 0.25f;
         bottomPanel.transform.position = visPos;
 
         WriteTextsToOptionsButtons(popup);
@@ -729,9 +729,9 @@ public class PopupManager : MonoBehaviour
         text.transform.parent = pageTitle.transform;
 
         Vector3 newPos = Vector3.zero + Vector3.forward * 0.1f;
-        Vector3 vel = pageTitle.renderer.bounds.extents * 2.0f;
+        Vector3 size = pageTitle.renderer.bounds.extents * 2.0f;
 
-        newPos.y = newPos.y + (vel.y * 0.01f);
+        newPos.y = newPos.y + (size.y * 0.01f);
 
         text.transform.localPosition = newPos;
         text.transform.localScale = Vector3.one * 0.19f;
@@ -744,9 +744,9 @@ public class PopupManager : MonoBehaviour
 
         GameObject text1 = TextManager.GetInstance().GetWord(TextsFile.GetText(StringConst.STR_KEY.LANGUAGE), TextManager.TextSkin.F_Normal, TextManager.Align.ACenter);
         text1.transform.parent = opt.transform.FindChild("language").transform;
-        vel = opt.transform.FindChild("language").renderer.bounds.extents * 2.0f;
+        size = opt.transform.FindChild("language").renderer.bounds.extents * 2.0f;
         newPos = Vector3.zero;
-        newPos.x += vel.x* 0.01f;
+        newPos.x += size.x* 0.01f;
         newPos.z = 0.01f;
         newPos.y = 0.007f;
         text1.transform.localPosition = newPos;
@@ -861,12 +861,12 @@ public class PopupManager : MonoBehaviour
         GameObject confirmButton = popup.transform.FindChild("exit").gameObject;
         confirmButton.name = "confirm";
         confirmButton.transform.parent = endTextAndButton;
-        GameObject enjoyText = TextManager.GetInstance().GetWord(TextsFile.GetText(StringConst.STR_KEY.NEXT_EPISODE), TextManager.TextSkin.F_Yellow, TextManager.Align.ACenter);
-        enjoyText.transform.parent = confirmButton.transform;
-        enjoyText.transform.localPosition = new Vector3(-0.01f, 0f, 0.01f);
+        GameObject nextEpisodeText = TextManager.GetInstance().GetWord(TextsFile.GetText(StringConst.STR_KEY.NEXT_EPISODE), TextManager.TextSkin.F_Yellow, TextManager.Align.ACenter);
+        nextEpisodeText.transform.parent = confirmButton.transform;
+        nextEpisodeText.transform.localPosition = new Vector3(-0.01f, 0f, 0.01f);
         InfoManager.GetInstance().FireworksEffect(InfoManager.FireworksType.EPISODE_FINISHED);
 
-        enjoyText.transform.localScale = new Vector3(0.2f, 0.2f, 1.0f);
+        nextEpisodeText.transform.localScale = new Vector3(0.2f, 0.2f, 1.0f);
 
         GameObject congratsText = TextManager.GetInstance().GetWord(TextsFile.GetText(StringConst.STR_KEY.CONGRATULATIONS), TextManager.TextSkin.F_Yellow, TextManager.Align.ACenter);
         congratsText.transform.parent = endTextAndButton;
