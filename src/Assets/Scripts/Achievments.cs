@@ -154,7 +154,7 @@ public class Achievments : UnityEngine.MonoBehaviour
         for (bigEvent iter = bigEvent.FIRST_EVENT; iter < bigEvent.LAST_EVENT; iter += 1)
         {
             achievement ach     = m_Dictionary[iter];
-            ach.m_Progres       = (((float)PlayerSave.GetInt("ach" + (int)iter))) * 0.01f;
+            ach.m_Progres       = (((float)UnityEngine.PlayerPrefs.GetInt("ach" + (int)iter))) * 0.01f;
             ach.m_SavedValue    = ach.m_Progres;
             m_Dictionary[iter]  = ach;
         }
@@ -170,7 +170,7 @@ public class Achievments : UnityEngine.MonoBehaviour
                 ach.m_SavedValue    = ach.m_Progres;
                 m_Dictionary[iter]  = ach;
 
-                PlayerSave.SetInt(("ach" + (int)iter), (int)(ach.m_Progres * 100.0f));
+                UnityEngine.PlayerPrefs.SetInt(("ach" + (int)iter), (int)(ach.m_Progres * 100.0f));
             }
         }
     }

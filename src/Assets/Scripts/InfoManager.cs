@@ -1170,8 +1170,8 @@ public class InfoManager : MonoBehaviour
     //------------------------------------------------------------------------------
     public void Save()
     {
-        PlayerSave.SetInt("rms_version", RMS_VERSION);
-        PlayerSave.SetInt("episode", m_UnlockedEpisode);
+        PlayerPrefs.SetInt("rms_version", RMS_VERSION);
+        PlayerPrefs.SetInt("episode", m_UnlockedEpisode);
 
         PlayerPrefs.SetInt("opts", m_Options);
 
@@ -1184,7 +1184,7 @@ public class InfoManager : MonoBehaviour
         if (m_LastSavedExp == m_PlayerExp)
         {
             PlayerPrefs.Save();
-            PlayerSave.Save();
+            PlayerPrefs.Save();
 
             Debug.Log("SHORT SAVE; exp =  " + m_PlayerExp + "; at:" + Time.time);
 
@@ -1212,14 +1212,14 @@ public class InfoManager : MonoBehaviour
 
             if (bNewLS != savedValue)
             {
-                PlayerSave.SetInt(name, bNewLS);
+                PlayerPrefs.SetInt(name, bNewLS);
             }
         }
         
-        PlayerSave.SetInt("exp", Mathf.RoundToInt(m_PlayerExp));
+        PlayerPrefs.SetInt("exp", Mathf.RoundToInt(m_PlayerExp));
 
         PlayerPrefs.Save();
-        PlayerSave.Save();
+        PlayerPrefs.Save();
 
         m_LastSavedExp = m_PlayerExp;
     }
@@ -1292,7 +1292,7 @@ public class InfoManager : MonoBehaviour
     //------------------------------------------------------------------------------
     private void Load()
     {
-        int rmsVersion = PlayerSave.GetInt("rms_version");
+        int rmsVersion = PlayerPrefs.GetInt("rms_version");
         if (rmsVersion != RMS_VERSION)
         {
             PlayerPrefs.DeleteAll();
@@ -1301,7 +1301,7 @@ public class InfoManager : MonoBehaviour
             return;
         }
 
-        m_UnlockedEpisode = PlayerSave.GetInt("episode");
+        m_UnlockedEpisode = PlayerPrefs.GetInt("episode");
 
         m_Options = PlayerPrefs.GetInt("opts");
 
@@ -1310,7 +1310,7 @@ public class InfoManager : MonoBehaviour
 
         int curStars = 0;
 
-        m_PlayerExp = PlayerSave.GetInt("exp");
+        m_PlayerExp = PlayerPrefs.GetInt("exp");
         if (m_PlayerExp <= 0)
         {
             return;
@@ -1322,7 +1322,7 @@ public class InfoManager : MonoBehaviour
         {
             string name = m_HashList[i];
 
-            savedValue = PlayerSave.GetInt(name);
+            savedValue = PlayerPrefs.GetInt(name);
              
 
             if (savedValue <= 0)
