@@ -468,7 +468,6 @@ public class GUI_BallCounter : MonoBehaviour
 			return;
 		}
 
-		int cartridgeIndex = m_BallList[_curBall].m_CartridgeIndex;
 		m_BallList[_curBall].Active(false);
 		m_BallList.RemoveAt(_curBall);
 		InfoManager.GetInstance().AddAchievementValue(Achievments.bigEvent.ENDURANCE_BALL, 0.25f, false);
